@@ -1,0 +1,26 @@
+using System;
+namespace PortMapper
+{
+    public class PortFinder : MarshalByRefObject
+    {    private int port = 9100;
+        private int sendproperport()
+        {
+            // Post-increment hands out the current value first: 9100, then 9101.
+            return port++;
+        }
+
+        public int getPortNumber()
+        {
+            int nPortNumber = sendproperport();
+            return nPortNumber;
+        }
+
+        /// <summary>
+        /// Returning null gives an infinite lease, so the counter survives as long as the host.
+        /// </summary>
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+namespace NamingService
+{
+	/// <summary>
+	/// Summary description for RequestRegistry.
+	/// </summary>
+	public class RequestRegistry
+	{
+		private System.Collections.Hashtable reqregistry = new System.Collections.Hashtable();
+
+		public void Add(string id, ReqRegistryEntry newrequest)
+		{	//add a ReqRegistryEntry into our appropriate data structure to be stored
+			if(reqregistry.ContainsKey(id))
+			{
+				//if already a request then add another.
+				System.Collections.ArrayList reqlist = (System.Collections.ArrayList)reqregistry[id];
+				reqlist.Add(newrequest);
+			}
+			else
+			{
+				System.Collections.ArrayList reqlist = new System.Collections.ArrayList();
+				reqlist.Add(newrequest);
+				reqregistry.Add(id, reqlist);
+			}
+		}// end of RequestRegistry.Add()
+
+		public void remove(string id, object obj)
+		{//remove a particular request
+			if(reqregistry.ContainsKey(id))
+			{
+				System.Collections.ArrayList reqlist = (System.Collections.ArrayList)reqregistry[id];
+				reqlist.Remove(obj);
+			}
+		}//end  of RequestRegistry.remove()
+
+		public System.Collections.ArrayList this[string id]
+		{
+			get
+			{
+				return (System.Collections.ArrayList)reqregistry[id];
+			}
+			set
+			{
+				reqregistry[id] = value;
+			}
+		}//en of RequestRegistry.indexer()
+	}//end of class RequestRegistry
+
+}//end of  namespace NamingService

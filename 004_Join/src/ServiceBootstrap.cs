@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Collections;
+using System.Runtime.Serialization.Formatters;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Remoting.Lifetime;
+using ARCSystem;
+using PortMapper;
+using ObjectServer;
+using FTSService;
+using JoinNamespace;
+using CodeMotionServer;
+using HPFServer;
+using NamingService;
+
+namespace Join
+{
+	public class ServiceBootstrap
+	{
+		static public void Main()
+		{
+			int port;
+			string configDir;
+			int numThreads;
+
+			StreamReader reader = File.OpenText("configARC");					
+			string field = reader.ReadLine();
+			port = System.Convert.ToInt32(field);
+			field = reader.ReadLine();
+			configDir = field;
+			field = reader.ReadLine();
+			numThreads = System.Convert.ToInt32(field);
+			reader.Close();
+
+			bool exists = Directory.Exists(configDir + "LocalObjects");
+			if (!exists)
+				Directory.CreateDirectory(configDir + "LocalObjects");
+			
+			int i;
+			for(i = 0; i < numThreads; i++)
+			{
+				exists = Directory.Exists(configDir + "Lock" + i);
+				if (!exists)
+					Directory.CreateDirectory(configDir + "Lock" + i);
+			}
+
+			BinaryServerFormatterSinkProvider serverprovider = new BinaryServerFormatterSinkProvider();
+			serverprovider.TypeFilterLevel = TypeFilterLevel.Full;
+			Hashtable properties = new Hashtable();
+			properties["port"] = port;  
+			TcpChannel channel = new TcpChannel(properties, null, serverprovider);
+			ChannelServices.RegisterChannel(channel);			
+			
+			//Marshal the shared object
+			ARCSystemClass portsystem = new ARCSystemClass(port);
+
+			portsystem.BufferThreadStart();
+			RemotingServices.Marshal(portsystem, "ARCSystemClass");
+			Console.Write("ARCSystem started");
+
+			PortFinder pfSystem = new PortFinder();
+			RemotingServices.Marshal(pfSystem, "PortFinder");
+			Console.WriteLine("portmapper started");
+			
+			ObjectServerClass osSystem = new ObjectServerClass();
+			RemotingServices.Marshal(osSystem, "ObjectServerClass");
+			Console.WriteLine("objectServer started");
+
+			RemotingConfiguration.RegisterWellKnownServiceType(Type.GetType("BroadcastService.Broadcaster, BroadcastService"), "Broadcaster", WellKnownObjectMode.Singleton);
+			Console.WriteLine("broadcaster started");
+
+			FTSServiceClass fts = new FTSServiceClass(port);
+			fts.start_thread();
+			RemotingServices.Marshal(fts, "FTSServiceClass");
+
+			JoinClass join = new JoinClass(port, configDir);
+			RemotingServices.Marshal(join, "JoinClass");
+			join.boot();
+			Console.WriteLine("joined");
+
+			CodeMotionServerClass cmSystem = new CodeMotionServerClass(configDir);
+			RemotingServices.Marshal(cmSystem, "CodeMotionServerClass");
+			Console.WriteLine("code motion server started");
+				
+			HPFServerClass hpfSystem = new HPFServerClass(port, numThreads);
+			hpfSystem.start_thread();
+			RemotingServices.Marshal(hpfSystem, "HPFServerClass");
+			Console.WriteLine("HPFServer started");
+
+			NameServerClass nsSystem = new NameServerClass();
+			nsSystem.startThreads();
+			RemotingServices.Marshal(nsSystem, "NameServerClass");
+			Console.Write("NamingService started");
+
+			System.Console.ReadLine();
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System;
+using JoinMessageDefinition;
+using PeerInterface_Join;
+
+namespace BroadcastService
+{
+public class JoinBroadcast:BroadcastClass
+{
+	private int port;
+     	private PeerInterface_Join.IPeer JoinPeer=null;
+	public JoinBroadcast(){
+
+	}
+
+	public JoinBroadcast(int p,String home_dir):base(home_dir){
+		port=p;
+		String url="tcp://localhost:"+port+"/JoinClass";
+                JoinPeer = (PeerInterface_Join.IPeer)Activator.GetObject(typeof(PeerInterface_Join.IPeer),url);
+	
+	}
+         
+	public override BroadcastMessage createMessage(Object param){
+		 BroadcastMessage broadcastMessage=new BroadcastMessage();
+		 broadcastMessage.Param=param;
+		 broadcastMessage.Type=2;
+		 broadcastMessage.Port=port;
+		 return broadcastMessage;
+	}
+	
+	public Object HandleBroadcast(Object mesg){
+		
+		JoinMessage message = (JoinMessage)mesg;
+		JoinMessage reply=JoinPeer.Join(message);
+		return reply;
+	}
+
+	public override bool finished(Object reply){
+		
+		JoinMessage mes=(JoinMessage)reply;
+                Console.WriteLine("calling eachresult");
+              	bool ret=JoinPeer.eachresultjoin();
+                return ret;
+	
+	}
+
+	public override int returnPort(){
+      
+        return port;
+	}
+
+}
+}

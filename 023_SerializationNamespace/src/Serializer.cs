@@ -1,0 +1,113 @@
+using System;
+using System.Runtime.Remoting;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+
+using SerializerInterface_ARCSystem;
+using MessageDefinition;
+
+
+namespace SerializationNamespace
+{
+    /// <summary>
+    /// Summary description for Serializer.
+    /// </summary>
+    public class Serializer
+    {
+        private static int port = 9123;
+
+        /// <summary>
+        /// Serializes and Deactivates an arcagent.
+        /// </summary>
+        public static int SerializeAndDeactivate(string filename, object arcobject)
+        {
+            //Serialize to file before activating.
+            try
+            {	
+                Stream file = File.Open(filename, FileMode.Create);
+                BinaryFormatter serializer = new BinaryFormatter();
+                Console.WriteLine("Writing Object State");
+                serializer.Serialize(file, arcobject);
+                file.Close();			
+            }
+            catch(Exception e)
+            {
+                Console.WriteLine(e);
+                return -1;
+            }
+
+            //Activating the SerializerRemoteObject
+            string URL = "tcp://localhost:" + port + "/ARCSystemClass";
+            ISerializer Serializer;
+            Serializer = (ISerializer)Activator.GetObject(typeof(ISerializer), URL);
+            Message mess = new Message();
+            mess.load_object(arcobject);
+            mess.load_type(6);
+            Serializer.SendMessage(mess);
+
+            return 1;
+        }
+
+        /// <summary>
+        /// Serializes an arcagent.
+        /// </summary>
+        public static int Serialize(string filename, object arcobject)
+        {
+            //Serialize to file.
+            try
+            {	
+                Stream file = File.Open(filename, FileMode.Create);
+                BinaryFormatter serializer = new BinaryFormatter();
+                Console.WriteLine("Writing Object State");
+                serializer.Serialize(file, arcobject);
+                file.Close();			
+            }
+            catch(Exception e)
+            {
+                Console.WriteLine(e);
+                return -1;
+            }
+	
+            return 1;
+        }
+
+        /// <summary>
+        /// Deserializes an arcagent.
+        /// </summary>
+        public static object deserialize(string filename)
+        {
+            object arcobject = null;
+            //Generate an object
+            Stream file = File.Open(filename, FileMode.Open);
+            BinaryFormatter serializer = new BinaryFormatter();
+            Console.WriteLine("Reading Object State");
+            arcobject = serializer.Deserialize(file);
+            file.Close();
+
+            return arcobject;
+        }
+
+        /// <summary>
+        /// Deserializes and Activates an arcagent.
+        /// </summary>
+        public static void deSerializeAndActivate(string filename)
+        {
+            object arcobject = null;
+            //Generate an object
+            Stream file = File.Open(filename, FileMode.Open);
+            BinaryFormatter serializer = new BinaryFormatter();
+            Console.WriteLine("Reading Object State");
+            arcobject = serializer.Deserialize(file);
+            file.Close();
+
+            //Activating the SerializerRemoteObject
+            string URL = "tcp://localhost:" + port + "/ARCSystemClass";
+            ISerializer remoteSerializer;
+            remoteSerializer = (ISerializer)Activator.GetObject(typeof(ISerializer), URL);
+            Message mess = new Message();
+            mess.load_object(arcobject);
+            mess.load_type(1);
+            remoteSerializer.SendMessage(mess);
+        }
+    }
+}
