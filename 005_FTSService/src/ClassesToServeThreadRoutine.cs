@@ -59,7 +59,7 @@ namespace FTSService
 		public void ImplementFaultTolerance()
 		{
 			string _connect_tcp = "tcp://localhost:"+port+"/ARCSystemClass";
-			FTSService.FTSServiceInterface_ARCSystem.IFTSService obj= (FTSService.FTSServiceInterface_ARCSystem.IFTSService)Activator.GetObject(typeof( FTSService.FTSServiceInterface_ARCSystem.IFTSService), _connect_tcp);
+			FTSServiceInterface_ARCSystem.IFTSService obj= (FTSServiceInterface_ARCSystem.IFTSService)Activator.GetObject(typeof( FTSServiceInterface_ARCSystem.IFTSService), _connect_tcp);
             		System.Collections.ArrayList marked_arraylist = obj.getObjectsOnFailedNode(ip);
 			foreach(ARCSysAndFTSService.forMarking objmarked in marked_arraylist)
 			{
@@ -83,7 +83,7 @@ namespace FTSService
 						
 						// send value
 						string _connect_tcp_hpf = "tcp://localhost:"+port+"/HPFServerClass";
-						FTSService.FTSServiceInterface_HPFServer.IFTSService t = (FTSService.FTSServiceInterface_HPFServer.IFTSService)Activator.GetObject(typeof( FTSService.FTSServiceInterface_HPFServer.IFTSService), _connect_tcp_hpf);
+						FTSServiceInterface_HPFServer.IFTSService t = (FTSServiceInterface_HPFServer.IFTSService)Activator.GetObject(typeof( FTSServiceInterface_HPFServer.IFTSService), _connect_tcp_hpf);
 						object hpfValue = t.GetHPFValue();
 
 						ARCSysAndFTSService.ResendMessage resend_mssg = new ARCSysAndFTSService.ResendMessage();	

@@ -15,7 +15,7 @@ using System.Threading;
 
 namespace FTSService
 {
-	public class FTSServiceClass : MarshalByRefObject,IPeer,IUser,IJoin,ILeave,IARCObject,IHPFServer
+	public class FTSServiceClass : MarshalByRefObject,IPeer,IUser,IJoin,ILeave,IARCObject,IHPFServer,ARCSystemInterface_FTSService.IARCSystem
 	{	
 		private FTSServiceInterface_ARCSystem.IFTSService arcsys;
 
@@ -52,12 +52,12 @@ namespace FTSService
 		
 	   		port = p;
 			string _connect_tcp = "tcp://localhost:"+port+"/ARCSystemClass";
-			arcsys = (FTSService.FTSServiceInterface_ARCSystem.IFTSService)Activator.GetObject(typeof( FTSService.FTSServiceInterface_ARCSystem.IFTSService), _connect_tcp);
+			arcsys = (FTSServiceInterface_ARCSystem.IFTSService)Activator.GetObject(typeof( FTSServiceInterface_ARCSystem.IFTSService), _connect_tcp);
 		}
 
 		public int Register(Object obj,int howmany_resends)
 		{
-			FTSService.FTSServiceInterface_ARCObject.IFTSService temp = (FTSServiceInterface_ARCObject.IFTSService)obj;
+			FTSServiceInterface_ARCObject.IFTSService temp = (FTSServiceInterface_ARCObject.IFTSService)obj;
 			ObjID objid = temp.getObjId();
 			Console.WriteLine("{0}",objid.Id);
 			registry.Add(objid,howmany_resends);

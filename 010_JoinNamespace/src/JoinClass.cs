@@ -5,6 +5,7 @@ using NodeSetNameSpace;
 using JoinMessageDefinition;
 using BroadcastService;
 using JoinInterface_FTSService;
+using IPeer = PeerInterface_Join.IPeer;
 namespace JoinNamespace
 {
 	public class JoinClass: MarshalByRefObject, IPeer

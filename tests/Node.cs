@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A node started from a copy of Join's output folder, in the test run's namespace or in one of its own
+/// (scripts/netns.sh, on the bridge, 10.213.0.N); its output goes to out.txt in that folder.
+/// </summary>
+public class Node : IDisposable
+{
+	public static readonly string NodeDir = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("004_Join", "bin"));
+	static readonly string NetNs = Path.Combine(NodeDir, "..", "..", "..", "..", "scripts", "netns.sh");
+	public static readonly string MyAddress = Address();
+	public readonly string Dir;
+	public readonly string Ip;
+	readonly string ns;
+	readonly Process process;
+
+	static Node()
+	{
+		BinaryServerFormatterSinkProvider serverprovider = new BinaryServerFormatterSinkProvider();
+		serverprovider.TypeFilterLevel = TypeFilterLevel.Full;
+		Hashtable properties = new Hashtable();
+		properties["port"] = 0;
+		ChannelServices.RegisterChannel(new TcpChannel(properties, null, serverprovider), false);
+	}
+
+	static string Address()
+	{
+		IPAddress[] addresses = Dns.GetHostByName(Dns.GetHostName()).AddressList;
+		return addresses[addresses.Length - 1].ToString();
+	}
+
+	static string Run(string file, string args)
+	{
+		Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
+		string output = p.StandardOutput.ReadToEnd().Trim();
+		p.WaitForExit();
+		return output;
+	}
+
+	/// <summary>n = 0: in the test run's own namespace; else in namespace arcN at 10.213.0.(n+1).</summary>
+	public Node(int n, params string[] hosts)
+	{
+		Dir = Path.Combine(Path.GetTempPath(), "arcnode" + n + "-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Dir);
+		foreach(string file in Directory.GetFiles(NodeDir))
+			File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
+		File.WriteAllLines(Path.Combine(Dir, "hosts"), hosts);
+		string start = "bash -c 'exec mono Join.exe > out.txt 2>&1'";
+		Ip = MyAddress;
+		if(n > 0)
+		{
+			ns = "arc" + n;
+			Run("bash", NetNs + " del " + ns);
+			Ip = Run("bash", NetNs + " add " + ns + " " + (n + 1));
+			start = "netns exec " + ns + " " + start;
+		}
+		ProcessStartInfo info = new ProcessStartInfo(n > 0 ? "ip" : "bash", n > 0 ? start : start.Substring(5)) { UseShellExecute = false, RedirectStandardInput = true, WorkingDirectory = Dir };
+		info.EnvironmentVariables["MONO_IOMAP"] = "all";
+		process = Process.Start(info);
+		WaitFor("NamingService started", 60);
+	}
+
+	public string Output
+	{
+		get { return File.Exists(Path.Combine(Dir, "out.txt")) ? File.ReadAllText(Path.Combine(Dir, "out.txt")) : ""; }
+	}
+
+	/// <summary>Waits until the node's output holds text, failing with that output after the timeout.</summary>
+	public void WaitFor(string text, int seconds)
+	{
+		for(int i = 0; i < seconds * 10 && !Output.Contains(text); i++)
+			Thread.Sleep(100);
+		Assert.True(Output.Contains(text), "node " + Ip + " did not print '" + text + "':\n" + Output);
+	}
+
+	public T Service<T>(string name)
+	{
+		return (T)Activator.GetObject(typeof(T), "tcp://" + (ns == null ? "localhost" : Ip) + ":9123/" + name);
+	}
+
+	public void Enter()
+	{
+		process.StandardInput.WriteLine();
+	}
+
+	public void Kill()
+	{
+		if(!process.HasExited)
+			process.Kill();
+		process.WaitForExit();
+	}
+
+	public void Dispose()
+	{
+		Kill();
+		if(ns != null)
+			Run("bash", NetNs + " del " + ns);
+		Directory.Delete(Dir, true);
+	}
+}
