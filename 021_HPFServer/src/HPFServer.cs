@@ -25,6 +25,7 @@ namespace HPFServer
     private int port;    
     private thisnodeinfo localnodeinfo=new thisnodeinfo();
     private String myIp;
+    private bool givelocks=true;
     
     public HPFServerClass() {}
 
@@ -156,7 +157,13 @@ namespace HPFServer
     
     public UserInterface_HPFValue.IUser atMostOneHPFValue(String[] machaddrarr)
     {
-      return new HPFValue();
+      foreach(String machaddr in machaddrarr)
+      {
+	Object hpfval=GetHPFValue(machaddr);
+	if(hpfval!=null)
+	  return (HPFValue)hpfval;
+      }
+      return null;
     }
 
     public ARCSystemInterface_HPFVector.IARCSystem GetHPFVector(int size)
@@ -212,7 +219,7 @@ namespace HPFServer
       HPFValue hpfval=null;
       // The availability check and the grant run as separate steps, so the lock count is only
       // consistent if calls do not overlap.
-      if(lockGranter.isLockAvailable())
+      if(givelocks && lockGranter.isLockAvailable())
       {
 	hpfval=new HPFValue();
 	hpfval.setIpAddr(myIp);
@@ -233,6 +240,10 @@ namespace HPFServer
     public int Release(Object hpfvalue)
     {
       HPFValue temphpfvalue=(HPFValue)hpfvalue;
+      // A value granted by another node is released there.
+      if(temphpfvalue.getIpAddr()!=myIp)
+	return ((HPFServerClass)Activator.GetObject(typeof(HPFServerClass),"tcp://"+temphpfvalue.getIpAddr()+":"+port+"/HPFServerClass")).Release(hpfvalue);
+      lockGranter.ReleaseLock(temphpfvalue.getLockValue());
       return 1;//1 means I did release else no
     }
 
@@ -242,8 +253,7 @@ namespace HPFServer
     public void doNotgiveLocks()
     {
       Console.WriteLine("inside doNotgiveLocks method: HPFServer");
-      
- 
+      givelocks=false;
     }
 
     /// <summary>

@@ -1,0 +1,43 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
+using CodeMotion;
+
+namespace Example
+{
+	/// <summary>
+	/// Pushes a Real that sums numbers.txt to the local node (port 9123) and prints what came back.
+	/// </summary>
+	public class Program
+	{
+		public static readonly string[] Files = { "Example.exe", "Example.pdb", "Example.exe.config", "numbers.txt" };
+
+		public static void Main()
+		{
+			BinaryServerFormatterSinkProvider serverprovider = new BinaryServerFormatterSinkProvider();
+			serverprovider.TypeFilterLevel = TypeFilterLevel.Full;
+			Hashtable properties = new Hashtable();
+			properties["port"] = 0;
+			ChannelServices.RegisterChannel(new TcpChannel(properties, null, serverprovider), false);
+
+			UserInterface_HPFServer.IUser hpfserver = (UserInterface_HPFServer.IUser)Activator.GetObject(typeof(UserInterface_HPFServer.IUser), "tcp://localhost:9123/HPFServerClass");
+			IPAddress[] addresses = Dns.GetHostByName(Dns.GetHostName()).AddressList;
+			UserInterface_HPFValue.IUser hpf = hpfserver.getHPFValue(addresses[addresses.Length-1].ToString());
+			Console.WriteLine("load value {0}", hpf.HPF());
+
+			Real real = new Real();
+			real.Numbers = Array.ConvertAll(File.ReadAllLines("numbers.txt"), int.Parse);
+			Code code = new Code();
+			code.setfilenames(Files);
+			Container container = new Container(code, real);
+			container.push(hpf);
+			container.sync();
+			real = (Real)container.getRealObj();
+			Console.WriteLine("sum {0} after {1} run(s) on {2}", real.Sum, real.Runs, real.Where);
+		}
+	}
+}
