@@ -4,6 +4,8 @@
 #                           else loopback only; the machine's host name resolves to that address there
 #   netns.sh del NAME...    remove the namespaces (and the bridge once none is left on it)
 set -e
+# The bridge and the veths belong to the machine's own namespace: from a node's, ARC_ROOT_NS names it.
+[ -z "$ARC_ROOT_NS" ] || [ "$(readlink /proc/self/ns/net)" = "$(nsenter --net=/run/netns/"$ARC_ROOT_NS" readlink /proc/self/ns/net)" ] || exec nsenter --net=/run/netns/"$ARC_ROOT_NS" "$0" "$@"
 bridge=arcbr0
 case "$1" in
 add)

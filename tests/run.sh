@@ -6,5 +6,7 @@ cd "$(dirname "$0")/.."
 dotnet build Cluster.slnx
 scripts/netns.sh del arc0
 scripts/netns.sh add arc0 1 >/dev/null
-trap 'scripts/netns.sh del arc0' EXIT
+ip netns attach arcroot $$
+export ARC_ROOT_NS=arcroot
+trap 'scripts/netns.sh del arc0; ip netns del arcroot' EXIT
 ip netns exec arc0 dotnet test tests/Tests.csproj --no-build "$@"

@@ -359,6 +359,7 @@ Console.WriteLine("not returning immediately: push pcontainer");
 			
 			Message msg= new Message();
 
+			msg.load_object(getRealObj());
 			msg.load_objid(this.objid);
 			
 			int pno= this.pushnumber;

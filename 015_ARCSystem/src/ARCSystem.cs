@@ -178,11 +178,10 @@ namespace ARCSystem
             msg.load_type(4);
 
             msg.load_originatorIp(myIp);
-            Console.WriteLine("putting nextHop message into buffer");
-            PushBuffer.write(msg);
-            Monitor.Enter(lockObject);
-            Monitor.Pulse(lockObject);
-            Monitor.Exit(lockObject);
+            // Its load value names the next node, so the request goes straight to where the object runs.
+            Console.WriteLine("sending nextHop message to the running object");
+            IPeer running = (IPeer)Activator.GetObject(typeof(IPeer), "tcp://" + WhichMachine(msg.extract_objid(), msg.extract_pushNumber()) + ":" + port + "/ARCSystemClass");
+            running.SendMessage(msg);
 		}
 		
 		private void HopIntimation(Message msg)
@@ -257,6 +256,7 @@ namespace ARCSystem
 		public void HopRequest(Message msg)
 		{
 			Console.WriteLine("entered into hopRequest");
+			executor.NextHopRequest(msg);
 		}
 
 		/*

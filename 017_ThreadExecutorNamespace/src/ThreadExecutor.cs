@@ -37,6 +37,7 @@ namespace ThreadExecutorNamespace{
 
 		public void NextHopRequest (Message msg)
 		{
+			threadpool.nexthoprequest(msg);
 		}
 	} // class closing
 }

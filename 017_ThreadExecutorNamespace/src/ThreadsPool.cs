@@ -74,6 +74,12 @@ using LinkListNameSpace;
 			handler.deactivate();
 		} // deactivaterequest
 
+		public void nexthoprequest(Message msg)
+		{
+			TriggerHandler handler = handlertable[msg];
+			handler.NextHop(msg);
+		} // nexthoprequest
+
 		public void RemoveHandler(Message msg)
 		{
 			handlertable.Remove(msg);

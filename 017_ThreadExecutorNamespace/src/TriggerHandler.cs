@@ -96,10 +96,11 @@ namespace ThreadExecutorNamespace{
 			Deactivate = true;
 		}
 		
-		public void NextHop()
+		public void NextHop(Message msg)
 		{
 			if(thread.IsAlive) {
-				
+				PushRequestInterface.IPushRequest ipush = (PushRequestInterface.IPushRequest) obj;
+				ipush.push((UserInterface_HPFValue.IUser) msg.extract_HpfValue());
 			} // if
 		}
 	}
