@@ -15,6 +15,9 @@ using JoinNamespace;
 using CodeMotionServer;
 using HPFServer;
 using NamingService;
+using NodeSetNameSpace;
+using LeaveMessageDefinition;
+using BroadcastService;
 
 namespace Join
 {
@@ -96,6 +99,27 @@ namespace Join
 			Console.Write("NamingService started");
 
 			System.Console.ReadLine();
+
+			// Leave: no more locks, finish the objects running here, then unlink this node from the ring
+			// (versions raised as on a failure) and send the set to the hosts.
+			hpfSystem.doNotgiveLocks();
+			setOfNodes nodes = fts.Leaving();
+			elementNode me = nodes.GetElement(fts.returnLocalnodeId());
+			me.LiveStatus = -1;
+			nodes.IncrementVersionOfElement(me.Id);
+			nodes.setFrontNodeId(me.BackNodeId, me.FrontNodeId);
+			nodes.setFrontNodeIp(me.BackNodeId, me.FrontNodeIp);
+			nodes.IncrementVersionOfElement(me.BackNodeId);
+			nodes.setBackNodeId(me.FrontNodeId, me.BackNodeId);
+			nodes.setBackNodeIp(me.FrontNodeId, me.BackNodeIp);
+			nodes.IncrementVersionOfElement(me.FrontNodeId);
+			nodes.VersionOfNodeSet = nodes.VersionOfNodeSet+1;
+			LeaveMessage message = new LeaveMessage();
+			message.NodeSet = nodes;
+			message.SenderId = me.Id;
+			message.SenderIp = me.IpAddr;
+			new LeaveBroadcast(port, configDir).Broadcast(message);
+			Console.WriteLine("left");
 		}
 	}
 }

@@ -419,7 +419,9 @@ namespace ARCSystem
         }
         public bool completePendingWork()
         {
-
+            // Waits until the objects running on this node have been returned.
+            while (executor.hasPendingWork())
+                Thread.Sleep(100);
             return true;
         }
 		/*

@@ -30,6 +30,13 @@ namespace ThreadExecutorNamespace{
 
 		} // this
 
+		public int Count
+		{
+			get	{
+				return handlerinfotable.Count;
+			}
+		}
+
 		public bool ContainsKey(Message message)
 		{
 			return handlerinfotable.ContainsKey(message);

@@ -35,6 +35,11 @@ namespace ThreadExecutorNamespace{
 			threadpool.deactivaterequest(msg);
 		}
 
+		public bool hasPendingWork ()
+		{
+			return threadpool.hasPendingWork();
+		}
+
 		public void NextHopRequest (Message msg)
 		{
 			threadpool.nexthoprequest(msg);

@@ -80,6 +80,11 @@ using LinkListNameSpace;
 			handler.NextHop(msg);
 		} // nexthoprequest
 
+		public bool hasPendingWork()
+		{
+			return !InBuffer.isEmpty() || handlertable.Count > 0;
+		}
+
 		public void RemoveHandler(Message msg)
 		{
 			handlertable.Remove(msg);

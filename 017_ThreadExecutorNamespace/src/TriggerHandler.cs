@@ -60,6 +60,8 @@ namespace ThreadExecutorNamespace{
 					INextHop inexthop = (INextHop) obj;
 					if(inexthop.isNextHopSet()) {										
 						inexthop.resetNextHop();
+						// the object leaves this node
+						Factory_ThreadPool.New(port).RemoveHandler(mesg);
 
 						mesg = new Message();
 						IObjectInfo iobjinfo = (IObjectInfo) obj;
@@ -80,6 +82,8 @@ namespace ThreadExecutorNamespace{
 				mesg.load_type(2);						
 				forreturning.StoreMessage(mesg);
 			} // if
+			else
+				Factory_ThreadPool.New(port).RemoveHandler(mesg);
 		} // ThreadRoutine
 
 		public void Retract()
