@@ -82,9 +82,9 @@ namespace FTSService
 			{
 			if(localnodeinfo.LiveStatus == 1)
 			{
+				Thread.Sleep(10000);	// outside the Mutex, so that HandleFailure can take it meanwhile
                         	mutex.WaitOne();	// i want this Mutex to avoid race conditions with methods like updatenode..
 
-				Thread.Sleep(10000);
 				int stat = LiveTest();
 				if(stat !=1)
 				{

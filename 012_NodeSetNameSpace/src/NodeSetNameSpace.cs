@@ -41,8 +41,10 @@ namespace NodeSetNameSpace
 		public void Copy(elementNode elem)
 		{
 			this.BackNodeId = elem.BackNodeId;
+			this.BackNodeIp = elem.BackNodeIp;
 			this.ForwardLinkStatus = elem.ForwardLinkStatus;
 			this.FrontNodeId = elem.FrontNodeId;
+			this.FrontNodeIp = elem.FrontNodeIp;
 			this.Id = elem.Id;
 			this.IpAddr = elem.IpAddr;
 			this.LiveStatus = elem.LiveStatus;

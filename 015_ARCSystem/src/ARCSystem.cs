@@ -649,6 +649,13 @@ namespace ARCSystem
 
         public void ReturnARCObjectToApp(ObjID objid)
         {
+            // The object goes back unexecuted, the way a returned object goes: object server, notify.
+            ArrayList msgs = ObjectInfoTable[objid];
+            if (msgs == null)
+                Console.WriteLine("empty messages for id = {0}", objid.Id);
+            else
+                foreach (Message msg in new ArrayList(msgs))
+                    async_inform(msg);
         }
     }
 

@@ -61,7 +61,7 @@ namespace HPFServer
 
       //get the new nodeset from the FTSServiceClass 
       nodeset=ftsserver.getNodeSet();     
-      int nsize=nodeset.Size;
+      int nsize=nodeset.return_hashtable().Count;
 
       Console.WriteLine("about to acquire locks");
       Console.WriteLine("nodeset size = {0}",nodeset.Size);     
@@ -181,7 +181,7 @@ namespace HPFServer
       ftsserver =(IHPFServer)Activator.GetObject(typeof(IHPFServer),remoteaddrftsservice);
 
       nodeset=ftsserver.getNodeSet();
-      int nsize=nodeset.Size;
+      int nsize=nodeset.return_hashtable().Count;
       for(int i=0;i<nsize;i++)
       {
 	elementNode  node=nodeset.GetElement(i);
