@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Threading;
 using PartialClassNamespace;
+using SerializationNamespace;
 using TriggerInterface;
 using UserInterface_HPFValue;
 
@@ -21,6 +22,7 @@ namespace Example
 		public bool RemoteAccess;	// publish FrontEndReal while Trigger runs
 		public bool Retracted;	// set by OnRetract
 		public IUser NextHop;		// a load value to go on to after this run
+		public string SaveAs;		// a file to save this object in after this run, deactivating it
 
 		public void Trigger()
 		{
@@ -39,6 +41,12 @@ namespace Example
 				IUser hop = NextHop;
 				NextHop = null;
 				push(hop);
+			}
+			if(SaveAs != null)
+			{
+				string file = SaveAs;
+				SaveAs = null;
+				Serializer.SerializeAndDeactivate(file, this);
 			}
 		}
 
