@@ -107,13 +107,7 @@ namespace Join
 			elementNode me = nodes.GetElement(fts.returnLocalnodeId());
 			me.LiveStatus = -1;
 			nodes.IncrementVersionOfElement(me.Id);
-			nodes.setFrontNodeId(me.BackNodeId, me.FrontNodeId);
-			nodes.setFrontNodeIp(me.BackNodeId, me.FrontNodeIp);
-			nodes.IncrementVersionOfElement(me.BackNodeId);
-			nodes.setBackNodeId(me.FrontNodeId, me.BackNodeId);
-			nodes.setBackNodeIp(me.FrontNodeId, me.BackNodeIp);
-			nodes.IncrementVersionOfElement(me.FrontNodeId);
-			nodes.VersionOfNodeSet = nodes.VersionOfNodeSet+1;
+			nodes.link(me.BackNodeId, me.FrontNodeId);
 			LeaveMessage message = new LeaveMessage();
 			message.NodeSet = nodes;
 			message.SenderId = me.Id;

@@ -113,13 +113,7 @@ namespace FTSService
 						Console.WriteLine("inside else");
 						localnodeinfo.MonitoringnodeId = front.Id;
 						localnodeinfo.MonitoringNodeIp = front.IpAddr;
-						nodeset.setFrontNodeId (localnodeinfo.Id,front.Id);
-						nodeset.setFrontNodeIp (localnodeinfo.Id,front.IpAddr);
-                                                nodeset.IncrementVersionOfElement(localnodeinfo.Id);
-						nodeset.setBackNodeId (front.Id,localnodeinfo.Id);
-						nodeset.setBackNodeIp (front.Id,localnodeinfo.IpAddr);
-                                                nodeset.IncrementVersionOfElement(front.Id);
-                                                nodeset.VersionOfNodeSet = nodeset.VersionOfNodeSet+1;
+						nodeset.link (localnodeinfo.Id,front.Id);
 						
 						Console.WriteLine("failure detected"+localnodeinfo.MonitoringNodeIp);
 

@@ -132,6 +132,17 @@ namespace NodeSetNameSpace
 			elementNode node = GetElement(Id);
 			node.BackNodeIp = ip;
 		}
+		//links frontnodeid in front of backnodeid, raising the versions of both and of the set
+		public void link(int backnodeid, int frontnodeid)
+		{
+			setFrontNodeId(backnodeid, frontnodeid);
+			setFrontNodeIp(backnodeid, GetElement(frontnodeid).IpAddr);
+			IncrementVersionOfElement(backnodeid);
+			setBackNodeId(frontnodeid, backnodeid);
+			setBackNodeIp(frontnodeid, GetElement(backnodeid).IpAddr);
+			IncrementVersionOfElement(frontnodeid);
+			VersionOfNodeSet = VersionOfNodeSet+1;
+		}
 		public ArrayList update_hashtable(Hashtable ht)
 		{
 			IDictionaryEnumerator en = ht.GetEnumerator();
