@@ -16,17 +16,32 @@ namespace Example
 	{
 		public static readonly string[] Files = { "Example.exe", "Example.pdb", "Example.exe.config", "numbers.txt" };
 
-		public static void Main()
+		/// <summary>
+		/// A TCP channel on a free port, through which the node calls the container back.
+		/// </summary>
+		public static void RegisterChannel()
 		{
 			BinaryServerFormatterSinkProvider serverprovider = new BinaryServerFormatterSinkProvider();
 			serverprovider.TypeFilterLevel = TypeFilterLevel.Full;
 			Hashtable properties = new Hashtable();
 			properties["port"] = 0;
 			ChannelServices.RegisterChannel(new TcpChannel(properties, null, serverprovider), false);
+		}
 
-			UserInterface_HPFServer.IUser hpfserver = (UserInterface_HPFServer.IUser)Activator.GetObject(typeof(UserInterface_HPFServer.IUser), "tcp://localhost:9123/HPFServerClass");
+		/// <summary>
+		/// This host's address as the node takes it: the last one of its host name.
+		/// </summary>
+		public static string MyAddress()
+		{
 			IPAddress[] addresses = Dns.GetHostByName(Dns.GetHostName()).AddressList;
-			UserInterface_HPFValue.IUser hpf = hpfserver.getHPFValue(addresses[addresses.Length-1].ToString());
+			return addresses[addresses.Length-1].ToString();
+		}
+
+		public static void Main()
+		{
+			RegisterChannel();
+			UserInterface_HPFServer.IUser hpfserver = (UserInterface_HPFServer.IUser)Activator.GetObject(typeof(UserInterface_HPFServer.IUser), "tcp://localhost:9123/HPFServerClass");
+			UserInterface_HPFValue.IUser hpf = hpfserver.getHPFValue(MyAddress());
 			Console.WriteLine("load value {0}", hpf.HPF());
 
 			Real real = new Real();

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Threading;
 using PartialClassNamespace;
 using SerializationNamespace;
@@ -32,8 +31,7 @@ namespace Example
 			foreach(int n in Numbers)
 				Sum += n;
 			Runs++;
-			IPAddress[] addresses = Dns.GetHostByName(Dns.GetHostName()).AddressList;
-			Where += addresses[addresses.Length-1] + " ";
+			Where += Program.MyAddress() + " ";
 			if(RemoteAccess)
 				UnRegisterForRemoteAccess();
 			if(NextHop != null)

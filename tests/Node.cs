@@ -1,11 +1,6 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
-using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using Xunit;
 
@@ -19,7 +14,7 @@ public class Node : IDisposable
 {
 	public static readonly string NodeDir = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("004_Join", "bin"));
 	static readonly string NetNs = Path.Combine(NodeDir, "..", "..", "..", "..", "scripts", "netns.sh");
-	public static readonly string MyAddress = Address();
+	public static readonly string MyAddress = Example.Program.MyAddress();
 	public readonly string Dir;
 	public readonly string Ip;
 	readonly string ns;
@@ -27,17 +22,7 @@ public class Node : IDisposable
 
 	static Node()
 	{
-		BinaryServerFormatterSinkProvider serverprovider = new BinaryServerFormatterSinkProvider();
-		serverprovider.TypeFilterLevel = TypeFilterLevel.Full;
-		Hashtable properties = new Hashtable();
-		properties["port"] = 0;
-		ChannelServices.RegisterChannel(new TcpChannel(properties, null, serverprovider), false);
-	}
-
-	static string Address()
-	{
-		IPAddress[] addresses = Dns.GetHostByName(Dns.GetHostName()).AddressList;
-		return addresses[addresses.Length - 1].ToString();
+		Example.Program.RegisterChannel();
 	}
 
 	static string Run(string file, string args)
