@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
 using CodeMotion;
+using HPFServer;
 
 namespace Example
 {
@@ -40,7 +41,7 @@ namespace Example
 		public static void Main()
 		{
 			RegisterChannel();
-			UserInterface_HPFServer.IUser hpfserver = (UserInterface_HPFServer.IUser)Activator.GetObject(typeof(UserInterface_HPFServer.IUser), "tcp://localhost:9123/HPFServerClass");
+			HPFServerClass hpfserver = (HPFServerClass)Activator.GetObject(typeof(HPFServerClass), "tcp://localhost:9123/HPFServerClass");
 			UserInterface_HPFValue.IUser hpf = hpfserver.getHPFValue(MyAddress());
 			Console.WriteLine("load value {0}", hpf.HPF());
 
@@ -51,6 +52,7 @@ namespace Example
 			Container container = new Container(code, real);
 			container.push(hpf);
 			container.sync();
+			hpfserver.Release(hpf);
 			real = (Real)container.getRealObj();
 			Console.WriteLine("sum {0} after {1} run(s) on {2}", real.Sum, real.Runs, real.Where);
 		}

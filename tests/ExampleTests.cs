@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using CodeMotion;
@@ -38,6 +40,19 @@ public class ExampleTests
 			Assert.True(File.Exists(Path.Combine(node.Dir, "Lock" + hpf.getLockValue(), "numbers.txt")), node.Output);
 			node.WaitFor("storing object", 1);
 		}
+	}
+
+	[Fact]
+	public void ExampleGivesItsLoadValueBackSoItRunsMoreTimesThanTheNodeHasLocks()
+	{
+		using(Node node = new Node(0))
+			for(int i = 0; i < 5; i++)
+			{
+				Process example = Process.Start(new ProcessStartInfo("mono", "Example.exe") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
+				string output = example.StandardOutput.ReadToEnd();
+				example.WaitForExit();
+				Assert.Contains("sum 15 after 1 run(s) on " + node.Ip, output);
+			}
 	}
 
 	[Fact]
