@@ -72,17 +72,27 @@ public class ClusterTests : IClassFixture<Cluster>
 	}
 
 	[Fact]
-	public void LoadVectorHoldsALockedValueFromEachOtherNode()
+	public void LoadVectorHoldsALockedValueFromEachOtherNodeUpToItsSize()
 	{
-		UserInterface_HPFVector.IUser vector = nodes[0].Service<UserInterface_HPFServer.IUser>("HPFServerClass").getHPFVector(2);
+		HPFServerClass server = nodes[0].Service<HPFServerClass>("HPFServerClass");
+		UserInterface_HPFVector.IUser vector = server.getHPFVector(2);
 		Assert.Equal(2, vector.SizeOfHPFVector());
 		for(int i = 0; i < 2; i++)
 		{
 			HPFValue value = (HPFValue)vector.getHPFValue(i);
 			Assert.Equal(nodes[i + 1].Ip, value.getIpAddr());
 			Assert.True(value.HasLock());
-			nodes[0].Service<HPFServerClass>("HPFServerClass").Release(value);
+			server.Release(value);
 		}
+		HPFValue before = ExampleTests.LoadValue(nodes[0], nodes[2].Ip);
+		server.Release(before);
+		vector = server.getHPFVector(1);
+		Assert.Equal(1, vector.SizeOfHPFVector());
+		Assert.Equal(nodes[1].Ip, ((HPFValue)vector.getHPFValue(0)).getIpAddr());
+		server.Release(vector.getHPFValue(0));
+		HPFValue after = ExampleTests.LoadValue(nodes[0], nodes[2].Ip);
+		server.Release(after);
+		Assert.Equal(before.getLockValue(), after.getLockValue());
 	}
 
 	[Fact]

@@ -37,14 +37,14 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void HPFVectorKeepsAtMostItsSize()
+	public void HPFVectorKeepsAndReportsAtMostItsSize()
 	{
 		HPFVector vector = new HPFVector(1);
 		HPFValue first = new HPFValue();
 		vector.addHPFValue(first);
 		vector.addHPFValue(new HPFValue());
 		Assert.Same(first, vector.getHPFValue(0));
-		Assert.Throws<IndexOutOfRangeException>(() => vector.getHPFValue(1));
+		Assert.Equal(1, vector.SizeOfHPFVector());
 	}
 
 	[Fact]

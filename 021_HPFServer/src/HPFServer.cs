@@ -56,7 +56,7 @@ namespace HPFServer
 
     public UserInterface_HPFVector.IUser getHPFVector(int size)
     {  
-      // Holds at most size values; answers beyond that are dropped by addHPFValue.
+      // Holds at most size values; once it is full no more nodes are asked for a lock.
       HPFVector hpfvector=new HPFVector(size);//returning vector
 
       //get the new nodeset from the FTSServiceClass 
@@ -65,7 +65,7 @@ namespace HPFServer
 
       Console.WriteLine("about to acquire locks");
       Console.WriteLine("nodeset size = {0}",nodeset.Size);     
-      for(int i=0;i<nsize;i++)
+      for(int i=0;i<nsize && hpfvector.SizeOfHPFVector()<size;i++)
       {
 	elementNode  node=nodeset.GetElement(i);
 	Console.WriteLine("1: {0}   2: {1}  3:{2}",node.Id,node.IpAddr,node.LiveStatus);
@@ -347,12 +347,9 @@ namespace HPFServer
 
     public void addHPFValue(HPFValue hv)
     {
-      // index advances even when the array is full, so SizeOfHPFVector keeps counting values that
-      // were dropped.
-      index++;
       // A vector built with the parameterless constructor has size -1, so every add is refused.
-      if(index<size)
-	hpfvalues[index]=hv;
+      if(index+1<size)
+	hpfvalues[++index]=hv;
       else
 	Console.WriteLine("exceeding array limit in the hpfvector");
     }
