@@ -19,7 +19,8 @@ add)
 		ip link add "v-$name" type veth peer name eth0 netns "$name"
 		ip link set "v-$name" master "$bridge" up
 		ip -n "$name" addr add "$addr/24" dev eth0
-		ip -n "$name" link set eth0 up
+		# A MAC fixed by the address, so that a namespace made again keeps the one its peers have cached.
+		ip -n "$name" link set eth0 address "$(printf '02:00:0a:d5:00:%02x' "$3")" up
 	fi
 	mkdir -p "/etc/netns/$name"
 	printf '127.0.0.1 localhost\n%s %s\n' "$addr" "$(hostname)" > "/etc/netns/$name/hosts"

@@ -15,9 +15,11 @@ public class Cluster : IDisposable
 	{
 		try
 		{
-			Nodes[0] = new Node(0);
-			Nodes[1] = new Node(1, Nodes[0].Ip);
-			Nodes[2] = new Node(2, Nodes[0].Ip, Nodes[1].Ip);
+			// Every node gets the same hosts, all three addresses, as the README says. The namespaces are
+			// made first, so that node 0's join is refused at once by the nodes not yet started.
+			string[] hosts = { Node.MyAddress, Node.AddNamespace(1), Node.AddNamespace(2) };
+			for(int n = 0; n < 3; n++)
+				Nodes[n] = new Node(n, hosts);
 		}
 		catch
 		{

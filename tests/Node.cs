@@ -46,14 +46,28 @@ public class Node : IDisposable
 		if(n > 0)
 		{
 			ns = "arc" + n;
-			Run("bash", NetNs + " del " + ns);
-			Ip = Run("bash", NetNs + " add " + ns + " " + (n + 1));
+			Ip = AddNamespace(n);
 			start = "netns exec " + ns + " " + start;
 		}
 		ProcessStartInfo info = new ProcessStartInfo(n > 0 ? "ip" : "bash", n > 0 ? start : start.Substring(5)) { UseShellExecute = false, RedirectStandardInput = true, WorkingDirectory = Dir };
 		info.EnvironmentVariables["MONO_IOMAP"] = "all";
 		process = Process.Start(info);
-		WaitFor("NamingService started", 60);
+		try
+		{
+			WaitFor("NamingService started", 60);
+		}
+		catch
+		{
+			Dispose();
+			throw;
+		}
+	}
+
+	/// <summary>Makes namespace arcN at 10.213.0.(n+1) afresh; answers that address.</summary>
+	public static string AddNamespace(int n)
+	{
+		Run("bash", NetNs + " del arc" + n);
+		return Run("bash", NetNs + " add arc" + n + " " + (n + 1));
 	}
 
 	public string Output
