@@ -93,6 +93,11 @@ public class Node : IDisposable
 		process.StandardInput.WriteLine();
 	}
 
+	public bool Exits(int seconds)
+	{
+		return process.WaitForExit(seconds * 1000);
+	}
+
 	public void Kill()
 	{
 		if(!process.HasExited)

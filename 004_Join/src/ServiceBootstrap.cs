@@ -114,6 +114,7 @@ namespace Join
 			message.SenderIp = me.IpAddr;
 			new LeaveBroadcast(port, configDir).Broadcast(message);
 			Console.WriteLine("left");
+			Environment.Exit(0);
 		}
 	}
 }
