@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using CodeMotion;
@@ -47,12 +46,7 @@ public class ExampleTests
 	{
 		using(Node node = new Node(0))
 			for(int i = 0; i < 5; i++)
-			{
-				Process example = Process.Start(new ProcessStartInfo("mono", "Example.exe") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
-				string output = example.StandardOutput.ReadToEnd();
-				example.WaitForExit();
-				Assert.Contains("sum 15 after 1 run(s) on " + node.Ip, output);
-			}
+				Assert.Contains("sum 15 after 1 run(s) on " + node.Ip, Node.Run("mono", "Example.exe", AppDomain.CurrentDomain.BaseDirectory));
 	}
 
 	[Fact]

@@ -25,9 +25,10 @@ public class Node : IDisposable
 		Example.Program.RegisterChannel();
 	}
 
-	static string Run(string file, string args)
+	/// <summary>Runs a program to its end, in folder dir if given; answers its output.</summary>
+	public static string Run(string file, string args, string dir = "")
 	{
-		Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
+		Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir });
 		string output = p.StandardOutput.ReadToEnd().Trim();
 		p.WaitForExit();
 		return output;
