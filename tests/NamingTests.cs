@@ -10,9 +10,11 @@ public class NamingTests
 	class Requester : MarshalByRefObject, INameServer
 	{
 		public readonly List<string> Told = new List<string>();
+		public int DelayMs;
 
 		public void ObjectArrivalIntimation(string classname)
 		{
+			Thread.Sleep(DelayMs);
 			lock(Told)
 				Told.Add(classname);
 		}
@@ -45,6 +47,17 @@ public class NamingTests
 			user.RegisterRequest("Counter", afterUnRegister);
 			Thread.Sleep(1000);
 			Assert.Empty(afterUnRegister.Told);
+			// A request made while the requesters of a class are being told of it is told too, and
+			// so are those still waiting their turn.
+			Requester slow = new Requester(), waiting = new Requester(), during = new Requester();
+			slow.DelayMs = 2000;
+			user.RegisterRequest("Divider", slow);
+			user.RegisterRequest("Divider", waiting);
+			arc.Register("Divider", "third");
+			Thread.Sleep(1000);
+			user.RegisterRequest("Divider", during);
+			during.WaitUntilTold("Divider");
+			waiting.WaitUntilTold("Divider");
 		}
 	}
 

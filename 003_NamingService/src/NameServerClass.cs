@@ -86,7 +86,8 @@ namespace NamingService
 				if(reqBuffer.isEmpty())
 				{
 					Monitor.Enter(requestLock);
-					Monitor.Wait(requestLock);
+					if(reqBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
+						Monitor.Wait(requestLock);
 					Monitor.Exit(requestLock);
 				}
 
@@ -102,6 +103,7 @@ namespace NamingService
 					regentry = registry[req.ClassName];
 					//Calling THE interface call of NameServer(Proxy) to process the message.
 					reqproxy.ObjectArrivalIntimation(req.ClassName);
+					reqregistry.remove(req.ClassName, req);	// served
 
 					Console.WriteLine("sent Intimation");
 
@@ -140,7 +142,8 @@ namespace NamingService
 				if(regBuffer.isEmpty())
 				{
 					Monitor.Enter(registerLock);
-					Monitor.Wait(registerLock);
+					if(regBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
+						Monitor.Wait(registerLock);
 					Monitor.Exit(registerLock);
 				}
 
@@ -175,6 +178,7 @@ namespace NamingService
 							//now extract the  proxy object making this request from request registry and send intimation to this object.
 							reqproxy=(INameServer)reqregentry.Obj;
 							reqproxy.ObjectArrivalIntimation(reqregentry.ClassName);
+							reqregistry.remove(reqregentry.ClassName, reqregentry);	// served
 							Console.WriteLine("sent Intimation");
 						}//end of while
 					}//end of if

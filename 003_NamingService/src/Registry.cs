@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Runtime.CompilerServices;
 
 namespace NamingService
 {	
@@ -10,6 +11,7 @@ namespace NamingService
 	{
 		private Hashtable registry = new Hashtable();
 
+		[MethodImpl(MethodImplOptions.Synchronized)]	// registrations come by concurrent remote calls
 		public void Add(string id, RegistryEntry entry)
 		{//adds ID and its entry in the registry
 			
@@ -19,6 +21,7 @@ namespace NamingService
 				registry.Add(id, entry);
 		}//end  of Registry.Add()
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void remove(string id)
 		{//removes ID and its entry in the registry
 			registry.Remove(id);

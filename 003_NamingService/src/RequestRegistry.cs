@@ -1,3 +1,5 @@
+using System.Runtime.CompilerServices;
+
 namespace NamingService
 {
 	/// <summary>
@@ -7,6 +9,7 @@ namespace NamingService
 	{
 		private System.Collections.Hashtable reqregistry = new System.Collections.Hashtable();
 
+		[MethodImpl(MethodImplOptions.Synchronized)]	// requests come by remote calls while a worker reads them
 		public void Add(string id, ReqRegistryEntry newrequest)
 		{	//add a ReqRegistryEntry into our appropriate data structure to be stored
 			if(reqregistry.ContainsKey(id))
@@ -23,6 +26,7 @@ namespace NamingService
 			}
 		}// end of RequestRegistry.Add()
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void remove(string id, object obj)
 		{//remove a particular request
 			if(reqregistry.ContainsKey(id))
@@ -34,9 +38,12 @@ namespace NamingService
 
 		public System.Collections.ArrayList this[string id]
 		{
+			// a copy, which the caller may walk while requests are added and removed
+			[MethodImpl(MethodImplOptions.Synchronized)]
 			get
 			{
-				return (System.Collections.ArrayList)reqregistry[id];
+				System.Collections.ArrayList reqlist = (System.Collections.ArrayList)reqregistry[id];
+				return reqlist == null ? null : (System.Collections.ArrayList)reqlist.Clone();
 			}
 			set
 			{

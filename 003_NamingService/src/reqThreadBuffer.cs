@@ -1,3 +1,5 @@
+using System.Runtime.CompilerServices;
+
 namespace NamingService
 {
 	/// <summary>
@@ -13,6 +15,7 @@ namespace NamingService
 			makeEmpty();
 		}//end of reqThreadBuffer.reqThreadBuffer()
 
+		[MethodImpl(MethodImplOptions.Synchronized)]	// written by remote calls and read by a worker at once
 		public void write(ReqRegistryEntry newRequest) 
 		{//stores a request in buffer. Given entry in reqRegistry, creates a node and stores a reference of it in node.
 
@@ -37,6 +40,7 @@ namespace NamingService
 
 		} //end of reqThreadBuffer.write()
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public reqThreadBufferNode read(){
 			// Returns the registry entry from the node and removes node from the buffer.
 			if(isEmpty())
