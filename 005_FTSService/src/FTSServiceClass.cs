@@ -145,7 +145,8 @@ namespace FTSService
 				waitingForPulse = true;
 				Console.WriteLine("not monitoring any body");
 				Monitor.Enter(Lock);
-				Monitor.Wait(Lock);
+				if(nodeset.Size <= 1)	// checked again under the lock, so that a pulse that came meanwhile is not missed
+					Monitor.Wait(Lock);
 				Monitor.Exit(Lock);
 				Console.WriteLine("unblocked: front node id: {0} ip: {1}",localnodeinfo.MonitoringnodeId,localnodeinfo.MonitoringNodeIp);
 				waitingForPulse = false;

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using MessageDefinition;
 namespace LinkListNameSpace
 {
@@ -17,6 +18,7 @@ namespace LinkListNameSpace
         /// </summary>
         public int total; //total LinkList node   
         public LinkList() { makeEmpty(); } //Constructure LinkList
+        [MethodImpl(MethodImplOptions.Synchronized)] // remote calls write while a buffer thread reads
         public void write(Message msg) //Create new msg node at end in Linklist
         {
             LinkListNode temp1, temp2;
@@ -38,6 +40,7 @@ namespace LinkListNameSpace
                 total++;
             }
         }
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public Message read() //Receive first mesg in Linklist
         {
             // An empty queue gives null rather than throwing, so callers must check for null.

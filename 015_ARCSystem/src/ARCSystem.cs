@@ -75,9 +75,8 @@ namespace ARCSystem
 		 */
 		public ObjID getObjID()
 		{
-			present_objid+=10;
 			ObjID newobjid = new ObjID();
-			newobjid.Id = present_objid;
+			newobjid.Id = Interlocked.Add(ref present_objid, 10);	// one id a call, also when calls overlap
 			return newobjid;
 		}
 
@@ -444,7 +443,8 @@ namespace ARCSystem
 				if(PushBuffer.isEmpty())
 				{
                     Monitor.Enter(lockObject);
-                    Monitor.Wait(lockObject);
+                    if(PushBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
+                        Monitor.Wait(lockObject);
                     Monitor.Exit(lockObject);
 				}
 				Console.WriteLine("about to read a message from buffer");

@@ -40,7 +40,8 @@ namespace ThreadExecutorNamespace{
 					bool temp = OutBuffer.isEmpty();
 					if(temp) {
 						Monitor.Enter(OutLock);
-						Monitor.Wait(OutLock);
+						if(OutBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
+							Monitor.Wait(OutLock);
 						Monitor.Exit(OutLock);
 					} // temp
 
@@ -58,7 +59,8 @@ namespace ThreadExecutorNamespace{
 					arcsys.SendMessage(msg);
 				
 				} // try
-				catch(Exception) {
+				catch(Exception e) {
+					Console.WriteLine("error: could not return the object to its originator: {0}", e.Message);
 				} // catch
 			} // while
 		

@@ -38,7 +38,8 @@ using LinkListNameSpace;
 					Console.WriteLine("waiting for pulse");
 					waitingforpulse = true;
 					Monitor.Enter(InLock);
-					Monitor.Wait(InLock);
+					if(InBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
+						Monitor.Wait(InLock);
 					Monitor.Exit(InLock);
 				} // temp
 
