@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using CodeMotion;
 using Example;
@@ -72,6 +73,11 @@ public class RuleTests
 		Assert.False(message.Equals(NewMessage(10, 30, 1)));
 		Assert.False(message.Equals(NewMessage(20, 20, 1)));
 		Assert.False(message.Equals("not a message"));
+		Message unnamed = new Message();
+		unnamed.load_object(new Real());
+		Assert.False(message.Equals(unnamed));
+		Assert.False(unnamed.Equals(message));
+		Assert.True(new Hashtable { { unnamed, 1 } }.ContainsKey(unnamed));
 	}
 
 	[Fact]
@@ -80,7 +86,6 @@ public class RuleTests
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
 		Console.SetOut(output);
-		Console.SetIn(new StringReader("\n"));
 		try
 		{
 			Code code = new Code();

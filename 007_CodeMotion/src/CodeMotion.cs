@@ -130,7 +130,6 @@ namespace CodeMotion
           if(!System.IO.File.Exists(fname))
           {
               System.Console.WriteLine("{0} does not exist!",fname);
-              System.Console.ReadLine();
               return;
           }
 
@@ -191,6 +190,8 @@ namespace CodeMotion
 
 
               FileMessage fm = (FileMessage)filemessages[z];
+              if (fm == null)
+                 continue;   // not packed: pack stopped at a file that does not exist
 
               string baseDir = System.IO.Path.GetFullPath(System.IO.Directory.GetCurrentDirectory());
               if (!baseDir.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))

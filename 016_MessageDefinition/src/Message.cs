@@ -128,21 +128,22 @@ namespace MessageDefinition
 			int pushno2 = m1.extract_pushNumber();
 			
 			// Only the Id and the push count are compared; sender, value and message type are
-			// ignored.
-			if(objId1.Id  != objId2.Id || pushno1 != pushno2)
+			// ignored. Two messages with no Id yet compare by push count alone.
+			if(!Object.Equals(objId1, objId2) || pushno1 != pushno2)
 				return false;
 			else
 				return true; 
 		}
 
 		/// <summary>
-		/// Uses the Id alone, which stays consistent with Equals since equal messages share an Id.
+		/// Uses the Id alone (0 while there is none), which stays consistent with Equals since equal
+		/// messages share an Id.
 		/// </summary>
 		public override int GetHashCode()
 		{
 			ObjID o=null;
 			o=extract_objid();
-			return o.Id ;
+			return o == null ? 0 : o.Id ;
 		}
 	}
 
