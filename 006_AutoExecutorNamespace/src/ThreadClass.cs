@@ -34,12 +34,18 @@ namespace AutoExecutorNamespace
        arcsys = (AutoExecutorInterface_ARCSystem.IAutoExecute)Activator.GetObject(
 										  typeof(AutoExecutorInterface_ARCSystem.IAutoExecute),uri);
        
-       // Throws if the carried object is not an ITrigger, and the coordinator is then never told.
-       ITrigger tgr=(TriggerInterface.ITrigger )msg.extract_object();
-       tgr.Trigger();
+       // If the carried object is not an ITrigger or its Trigger throws, the object goes back as it is.
+       try
+	 {
+	   ITrigger tgr=(TriggerInterface.ITrigger )msg.extract_object();
+	   tgr.Trigger();
        
-       Console.WriteLine ("executed locally via autoexecutor: inside thread autoexec");
-       // Completion is reported only after Trigger returns without throwing.
+	   Console.WriteLine ("executed locally via autoexecutor: inside thread autoexec");
+	 }
+       catch (Exception e)
+	 {
+	   Console.WriteLine ("error: autoexecution failed: {0}", e);
+	 }
        arcsys.returnAutoExecute(msg);
      }
    }

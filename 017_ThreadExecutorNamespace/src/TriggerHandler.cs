@@ -46,7 +46,12 @@ namespace ThreadExecutorNamespace{
 		public void ThreadRoutine()
 		{
 			Console.WriteLine("above Trigger: {0}--{1}",DateTime.Now.ToString(),DateTime.Now.Millisecond);
-			obj.Trigger();
+			try {
+				obj.Trigger();
+			}
+			catch(Exception e) {	// the object goes back as it is
+				Console.WriteLine("error: Trigger failed: {0}", e);
+			}
 
 			if(!Deactivate) {
 				object temp_obj = obj;
@@ -88,7 +93,7 @@ namespace ThreadExecutorNamespace{
 
 		public void Retract()
 		{
-			if(thread.IsAlive) {
+			if(thread == null || thread.IsAlive) {	// not started yet, or running
 				object temp_obj = obj;
 				IRetract iretract = (IRetract) temp_obj;
 				iretract.setRetraction();
@@ -102,7 +107,7 @@ namespace ThreadExecutorNamespace{
 		
 		public void NextHop(Message msg)
 		{
-			if(thread.IsAlive) {
+			if(thread == null || thread.IsAlive) {	// not started yet, or running
 				PushRequestInterface.IPushRequest ipush = (PushRequestInterface.IPushRequest) obj;
 				ipush.push((UserInterface_HPFValue.IUser) msg.extract_HpfValue());
 			} // if
