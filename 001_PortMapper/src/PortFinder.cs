@@ -1,12 +1,13 @@
 using System;
+using System.Threading;
 namespace PortMapper
 {
     public class PortFinder : MarshalByRefObject
     {    private int port = 9100;
         private int sendproperport()
         {
-            // Post-increment hands out the current value first: 9100, then 9101.
-            return port++;
+            // Hands out the current value first: 9100, then 9101, one port a call also when calls overlap.
+            return Interlocked.Increment(ref port) - 1;
         }
 
         public int getPortNumber()

@@ -20,6 +20,8 @@ abstract public class BroadcastClass
 		StreamReader fs=File.OpenText(HOME_DIR+"hosts");
 		String line;
 		while ((line=fs.ReadLine())!=null){
+			if(size==IpAddrArray.Length)
+				Array.Resize(ref IpAddrArray, size*2);
 			IpAddrArray[size]=line;
 			size++;
 		}
