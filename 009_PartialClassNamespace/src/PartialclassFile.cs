@@ -218,14 +218,14 @@ Console.WriteLine("not returning immediately: push pcontainer");
 				msg.load_HpfValue(hpfv);
 				Console.WriteLine(msg.extract_objid().Id);
 
-				pno= handle.push(msg);
+				isremote= true;	// before the push: the object may be back before push returns
 
-				isremote= true;
+				pno= handle.push(msg);
 			}
 			catch(Exception xp){
+				isremote= false;
 				Console.WriteLine("an exception has occured");
 				Console.WriteLine(xp);
-				Console.ReadLine();
 			}
 
 			pushnumber= pno;
@@ -237,7 +237,8 @@ Console.WriteLine("not returning immediately: push pcontainer");
 			if(isremote){
 				waitingForpulse= true;
 				Monitor.Enter(lockObject);
-				Monitor.Wait(lockObject);
+				if(isremote)	// checked again under the lock, which notify takes too
+					Monitor.Wait(lockObject);
 				Monitor.Exit(lockObject);
 			}
 		}
@@ -266,7 +267,8 @@ Console.WriteLine("not returning immediately: push pcontainer");
 			waitingForpulse= true;
 			
 			Monitor.Enter(lockObject);
-			Monitor.Wait(lockObject);
+			if(isremote)	// the object may be back already
+				Monitor.Wait(lockObject);
 			Monitor.Exit(lockObject);
 			
 			isremote= false;
@@ -300,16 +302,17 @@ Console.WriteLine("not returning immediately: push pcontainer");
 		
 			ITrigger o= handle.load_object(this.objid, pushno);
 			setRealObj(o, pushno);
-			isremote= false;
-			if(waitingForpulse){
-				Monitor.Enter(lockObject);
-				Monitor.Pulse(lockObject);
-				Monitor.Exit(lockObject);
-			}
 			}
 			catch(Exception e){
 				Console.WriteLine("inside notify: {0}", e);
 			}
+			// a waiting sync or retraction ends, also when the object could not be loaded
+			Monitor.Enter(lockObject);
+			isremote= false;
+			if(waitingForpulse){
+				Monitor.Pulse(lockObject);
+			}
+			Monitor.Exit(lockObject);
 		}
 		
 		public void setObjId(ObjID id)
@@ -395,6 +398,7 @@ Console.WriteLine("not returning immediately: push pcontainer");
 			}
 			catch(Exception e){
 				Console.WriteLine("exception occured while connecting to proxy {0}", e);
+				return -1;
 			}
 			return 1;
 		}
