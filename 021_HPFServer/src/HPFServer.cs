@@ -217,8 +217,9 @@ namespace HPFServer
     public HPFServerInterface_HPFValue acquireLock()
     {
       HPFValue hpfval=null;
-      // The availability check and the grant run as separate steps, so the lock count is only
-      // consistent if calls do not overlap.
+      // The availability check and the grant run as one step under the granter's lock, as does a
+      // release, so that overlapping calls keep the lock count right.
+      lock(lockGranter)
       if(givelocks && lockGranter.isLockAvailable())
       {
 	hpfval=new HPFValue();
@@ -243,7 +244,8 @@ namespace HPFServer
       // A value granted by another node is released there.
       if(temphpfvalue.getIpAddr()!=myIp)
 	return ((HPFServerClass)Activator.GetObject(typeof(HPFServerClass),"tcp://"+temphpfvalue.getIpAddr()+":"+port+"/HPFServerClass")).Release(hpfvalue);
-      lockGranter.ReleaseLock(temphpfvalue.getLockValue());
+      lock(lockGranter)
+	lockGranter.ReleaseLock(temphpfvalue.getLockValue());
       return 1;//1 means I did release else no
     }
 
