@@ -24,11 +24,12 @@ namespace SerializationNamespace
             //Serialize to file before activating.
             try
             {	
-                Stream file = File.Open(filename, FileMode.Create);
-                BinaryFormatter serializer = new BinaryFormatter();
-                Console.WriteLine("Writing Object State");
-                serializer.Serialize(file, arcobject);
-                file.Close();			
+                using(Stream file = File.Open(filename, FileMode.Create))	// closed also when Serialize throws
+                {
+                    BinaryFormatter serializer = new BinaryFormatter();
+                    Console.WriteLine("Writing Object State");
+                    serializer.Serialize(file, arcobject);
+                }
             }
             catch(Exception e)
             {
@@ -56,11 +57,12 @@ namespace SerializationNamespace
             //Serialize to file.
             try
             {	
-                Stream file = File.Open(filename, FileMode.Create);
-                BinaryFormatter serializer = new BinaryFormatter();
-                Console.WriteLine("Writing Object State");
-                serializer.Serialize(file, arcobject);
-                file.Close();			
+                using(Stream file = File.Open(filename, FileMode.Create))	// closed also when Serialize throws
+                {
+                    BinaryFormatter serializer = new BinaryFormatter();
+                    Console.WriteLine("Writing Object State");
+                    serializer.Serialize(file, arcobject);
+                }
             }
             catch(Exception e)
             {
@@ -78,11 +80,12 @@ namespace SerializationNamespace
         {
             object arcobject = null;
             //Generate an object
-            Stream file = File.Open(filename, FileMode.Open);
-            BinaryFormatter serializer = new BinaryFormatter();
-            Console.WriteLine("Reading Object State");
-            arcobject = serializer.Deserialize(file);
-            file.Close();
+            using(Stream file = File.Open(filename, FileMode.Open))	// closed also when Deserialize throws
+            {
+                BinaryFormatter serializer = new BinaryFormatter();
+                Console.WriteLine("Reading Object State");
+                arcobject = serializer.Deserialize(file);
+            }
 
             return arcobject;
         }
@@ -94,11 +97,12 @@ namespace SerializationNamespace
         {
             object arcobject = null;
             //Generate an object
-            Stream file = File.Open(filename, FileMode.Open);
-            BinaryFormatter serializer = new BinaryFormatter();
-            Console.WriteLine("Reading Object State");
-            arcobject = serializer.Deserialize(file);
-            file.Close();
+            using(Stream file = File.Open(filename, FileMode.Open))	// closed also when Deserialize throws
+            {
+                BinaryFormatter serializer = new BinaryFormatter();
+                Console.WriteLine("Reading Object State");
+                arcobject = serializer.Deserialize(file);
+            }
 
             //Activating the SerializerRemoteObject
             string URL = "tcp://localhost:" + port + "/ARCSystemClass";
