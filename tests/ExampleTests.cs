@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using CodeMotion;
 using Example;
 using HPFServer;
@@ -16,6 +17,12 @@ public class ExampleTests
 		Code code = new Code();
 		code.setfilenames(Program.Files);
 		return new Container(code, real);
+	}
+
+	/// <summary>Runs action on a thread of its own; answers whether it ended within the time given.</summary>
+	public static bool EndsWithin(int seconds, Action action)
+	{
+		return Task.Run(action).Wait(seconds * 1000);
 	}
 
 	public static HPFValue LoadValue(Node from, string address)
@@ -38,6 +45,11 @@ public class ExampleTests
 			Assert.True(File.Exists(Path.Combine(node.Dir, "LocalObjects", "Example.exe")), node.Output);
 			Assert.True(File.Exists(Path.Combine(node.Dir, "Lock" + hpf.getLockValue(), "numbers.txt")), node.Output);
 			node.WaitFor("storing object", 1);
+			// An object whose Trigger fails comes back as it went.
+			container = NewContainer(null, 0);
+			container.push(LoadValue(node, node.Ip));
+			Assert.True(EndsWithin(10, container.sync), node.Output);
+			Assert.Equal(0, ((Real)container.getRealObj()).Runs);
 		}
 	}
 
@@ -61,6 +73,8 @@ public class ExampleTests
 			Real real = (Real)container.getRealObj();
 			Assert.True(real.Retracted, node.Output);
 			Assert.Equal(3, real.Sum);
+			// Once the object is back, a retraction has nothing to wait for.
+			Assert.True(EndsWithin(10, container.GracefulRetract), node.Output);
 		}
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using Example;
 using NodeSetNameSpace;
 using Xunit;
@@ -39,7 +38,7 @@ public class FailureTests
 			container.push(ExampleTests.LoadValue(nodes[0], nodes[1].Ip));
 			nodes[1].WaitFor("above Trigger", 10);
 			nodes[1].Kill();
-			Assert.True(Task.Run(() => container.sync()).Wait(60000), nodes[0].Output + nodes[2].Output);
+			Assert.True(ExampleTests.EndsWithin(60, container.sync), nodes[0].Output + nodes[2].Output);
 			return (Real)container.getRealObj();
 		}
 	}
@@ -66,6 +65,16 @@ public class FailureTests
 		});
 		Assert.Equal(node0 + " ", real.Where);
 		Assert.Equal(1, real.Runs);
+	}
+
+	[Fact]
+	public void ObjectWithAutoExecutionWhoseTriggerFailsStillGoesBack()
+	{
+		Real real = Recover((cluster, container) => {
+			container.AutoExecutionON();
+			((Real)container.getRealObj()).Numbers = null;
+		});
+		Assert.Equal(0, real.Runs);
 	}
 
 	[Fact]
@@ -111,6 +120,10 @@ public class FailureTests
 		Assert.Equal("10.213.0.3", mine.GetElement(0).FrontNodeIp);
 		update.IncrementVersionOfElement(1);
 		Assert.Empty(mine.update_hashtable(update.return_hashtable()));
+		// A member that joined meanwhile, not yet known here, is taken as it is.
+		Assert.Empty(mine.update_hashtable(Ring(4).return_hashtable()));
+		Assert.Equal("10.213.0.4", mine.GetElement(3).IpAddr);
+		Assert.Equal(1, mine.getLiveStatusOf(3));
 	}
 
 	[Fact]
