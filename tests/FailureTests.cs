@@ -1,5 +1,6 @@
 using System;
 using Example;
+using HPFServer;
 using NodeSetNameSpace;
 using Xunit;
 
@@ -83,6 +84,21 @@ public class FailureTests
 		Real real = Recover((cluster, container) => { });
 		Assert.Equal(0, real.Runs);
 		Assert.Equal(new int[] { 5, 6 }, real.Numbers);
+	}
+
+	[Fact]
+	public void ObjectPushedToANodeThatHasJustDiedGoesBackOnceTheFailureIsFound()
+	{
+		using(Cluster cluster = new Cluster())
+		{
+			Node[] nodes = cluster.Nodes;
+			Container container = ExampleTests.NewContainer(new int[] { 5, 6 }, 0);
+			HPFValue hpf = ExampleTests.LoadValue(nodes[0], nodes[1].Ip);
+			nodes[1].Kill();
+			container.push(hpf);
+			Assert.True(ExampleTests.EndsWithin(60, container.sync), nodes[0].Output);
+			Assert.Equal(0, ((Real)container.getRealObj()).Runs);
+		}
 	}
 
 	static setOfNodes Ring(int count)

@@ -459,16 +459,25 @@ namespace ARCSystem
                 hpfVal = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
                 String ip = hpfVal.getIpAddr();
 
-                string remotecodemotionaddr = "tcp://" + ip + ":" + port + "/CodeMotionServerClass";
-                CodeMotionServerClass remotecodemotion = (CodeMotionServerClass)Activator.GetObject(typeof(CodeMotionServerClass), remotecodemotionaddr);
-                remotecodemotion.catchfile(id, code);
-                Console.WriteLine("After CodeMotion: {0}--{1}", DateTime.Now.ToString(), DateTime.Now.Millisecond);
+                // A node that has died meanwhile fails the send; the object stays recorded on it, so that
+                // its recovery finds the object once the failure is detected.
+                try
+                {
+                    string remotecodemotionaddr = "tcp://" + ip + ":" + port + "/CodeMotionServerClass";
+                    CodeMotionServerClass remotecodemotion = (CodeMotionServerClass)Activator.GetObject(typeof(CodeMotionServerClass), remotecodemotionaddr);
+                    remotecodemotion.catchfile(id, code);
+                    Console.WriteLine("After CodeMotion: {0}--{1}", DateTime.Now.ToString(), DateTime.Now.Millisecond);
 
-                String arcaddr = "tcp://" + ip + ":" + port + "/ARCSystemClass";
-                arcsys = (IPeer)Activator.GetObject(typeof(IPeer), arcaddr);
-                arcsys.SendMessage(msg);
+                    String arcaddr = "tcp://" + ip + ":" + port + "/ARCSystemClass";
+                    arcsys = (IPeer)Activator.GetObject(typeof(IPeer), arcaddr);
+                    arcsys.SendMessage(msg);
 
-                Console.WriteLine("After Object Push: {0}--{1}", DateTime.Now.ToString(), DateTime.Now.Millisecond);
+                    Console.WriteLine("After Object Push: {0}--{1}", DateTime.Now.ToString(), DateTime.Now.Millisecond);
+                }
+                catch(Exception e)
+                {
+                    Console.WriteLine("error: could not send the message to {0}: {1}", ip, e.Message);
+                }
 			}
 		}
 
