@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Remoting;
 using System.Threading;
 using NamingService;
 using NameServerInterface_UserProgram;
@@ -58,6 +59,13 @@ public class NamingTests
 			user.RegisterRequest("Divider", during);
 			during.WaitUntilTold("Divider");
 			waiting.WaitUntilTold("Divider");
+			// A requester that has gone is passed over.
+			Requester gone = new Requester(), after = new Requester();
+			user.RegisterRequest("Subtracter", gone);
+			RemotingServices.Disconnect(gone);
+			user.RegisterRequest("Subtracter", after);
+			arc.Register("Subtracter", "fourth");
+			after.WaitUntilTold("Subtracter");
 		}
 	}
 

@@ -102,7 +102,8 @@ namespace NamingService
 					INameServer reqproxy=(INameServer)req.Obj;
 					regentry = registry[req.ClassName];
 					//Calling THE interface call of NameServer(Proxy) to process the message.
-					reqproxy.ObjectArrivalIntimation(req.ClassName);
+					try { reqproxy.ObjectArrivalIntimation(req.ClassName); }
+					catch(Exception e) { Console.WriteLine("error: requester not reached: {0}", e.Message); }	//a requester that has gone is passed over
 					reqregistry.remove(req.ClassName, req);	// served
 
 					Console.WriteLine("sent Intimation");
@@ -177,7 +178,8 @@ namespace NamingService
 							reqregentry = (ReqRegistryEntry)reqlistenum.Current;
 							//now extract the  proxy object making this request from request registry and send intimation to this object.
 							reqproxy=(INameServer)reqregentry.Obj;
-							reqproxy.ObjectArrivalIntimation(reqregentry.ClassName);
+							try { reqproxy.ObjectArrivalIntimation(reqregentry.ClassName); }
+							catch(Exception e) { Console.WriteLine("error: requester not reached: {0}", e.Message); }	//a requester that has gone is passed over
 							reqregistry.remove(reqregentry.ClassName, reqregentry);	// served
 							Console.WriteLine("sent Intimation");
 						}//end of while
