@@ -4,6 +4,7 @@ using System.Threading;
 using System.Collections;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.CompilerServices;
 using PeerInterface_ARCSystem;
 using SerializerInterface_ARCSystem;
 using ProxyObjInterface_ARCSystem;
@@ -670,6 +671,7 @@ namespace ARCSystem
 
     public class MachinevsObject
     {
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void add(string ip, ObjID id)
         {
             if (ObjectsonMachine.Contains(ip))
@@ -775,6 +777,7 @@ namespace ARCSystem
 	public class ObjectInfoStructure
 	{
         Hashtable objectinfotable = new Hashtable();
+		[MethodImpl(MethodImplOptions.Synchronized)]	// pushes and returns of several objects come at once
 		public void Add(Message msg)
 		{
 			ObjID macid = msg.extract_objid();
@@ -831,6 +834,7 @@ namespace ARCSystem
 			{
 			}
 		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void Remove(Message msg)
 		{
 			bool found = false;
@@ -870,6 +874,7 @@ namespace ARCSystem
             }
 		}
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public Message returnMessage(ObjID id,int pushnum)
         {
             bool found = false;
@@ -926,6 +931,7 @@ namespace ARCSystem
 	{
 		Hashtable registry = new Hashtable();
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void Add(ObjID id,ARCSystemInterface_ARCObject.IARCSystem arcobj)
 		{
 			registry.Add(id,arcobj);

@@ -2,12 +2,14 @@ namespace ThreadExecutorNamespace{
 
 	using System;
 	using System.Collections;
+	using System.Runtime.CompilerServices;
 	using MessageDefinition;
 
 	public class HandlerInfoTable {
 
 		private Hashtable handlerinfotable = new Hashtable();
 
+		[MethodImpl(MethodImplOptions.Synchronized)]	// added to by the buffer thread while handlers remove themselves
 		public void Add(Message message,TriggerHandler handler)
 		{
 			if(handlerinfotable.ContainsKey(message)) {
@@ -42,6 +44,7 @@ namespace ThreadExecutorNamespace{
 			return handlerinfotable.ContainsKey(message);
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void Remove(Message message)
 		{
 			if(handlerinfotable.ContainsKey(message)) {
