@@ -80,22 +80,28 @@ public class RuleTests
 		Assert.True(new Hashtable { { unnamed, 1 } }.ContainsKey(unnamed));
 	}
 
-	[Fact]
-	public void PackNamesAFileThatDoesNotExist()
+	/// <summary>Runs action; answers what it wrote to the console.</summary>
+	public static string OutputOf(Action action)
 	{
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
 		Console.SetOut(output);
 		try
 		{
-			Code code = new Code();
-			code.setfilenames(new string[] { "Example.exe", "missing.dll", "Example.pdb", "numbers.txt" });
-			code.pack();
+			action();
 		}
 		finally
 		{
 			Console.SetOut(console);
 		}
-		Assert.Contains("missing.dll does not exist!", output.ToString());
+		return output.ToString();
+	}
+
+	[Fact]
+	public void PackNamesAFileThatDoesNotExist()
+	{
+		Code code = new Code();
+		code.setfilenames(new string[] { "Example.exe", "missing.dll", "Example.pdb", "numbers.txt" });
+		Assert.Contains("missing.dll does not exist!", OutputOf(code.pack));
 	}
 }

@@ -23,18 +23,10 @@ public class SerializationTests
 	[Fact]
 	public void SerializeToAFileThatCannotBeWrittenAnswersMinusOne()
 	{
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try
-		{
-			Assert.Equal(-1, Serializer.Serialize(Path.Combine(Path.GetTempPath(), "no-such-folder", "real.bin"), new Real()));
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		Assert.Contains("DirectoryNotFoundException", output.ToString());
+		int result = 0;
+		string output = RuleTests.OutputOf(() => result = Serializer.Serialize(Path.Combine(Path.GetTempPath(), "no-such-folder", "real.bin"), new Real()));
+		Assert.Equal(-1, result);
+		Assert.Contains("DirectoryNotFoundException", output);
 	}
 
 	[Fact]
