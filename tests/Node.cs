@@ -12,7 +12,7 @@ using Xunit;
 /// </summary>
 public class Node : IDisposable
 {
-	public static readonly string NodeDir = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("004_Join", "bin"));
+	public static readonly string NodeDir = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("Join", "bin"));
 	static readonly string NetNs = Path.Combine(NodeDir, "..", "..", "..", "..", "scripts", "netns.sh");
 	public static readonly string MyAddress = Example.Program.MyAddress();
 	public readonly string Dir;
