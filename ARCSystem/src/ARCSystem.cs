@@ -87,9 +87,7 @@ namespace ARCSystem
 		 */
 		public void Register(ObjID id,ARCSystemInterface_ARCObject.IARCSystem obj)
 		{
-			ARCSystemInterface_ARCObject.IARCSystem arcobj = obj;
-			ObjID myid = (ObjID)id;
-			Registry.Add(myid,arcobj);
+			Registry.Add(id,obj);
 		}
 
 		public int push(Message msg)
@@ -98,7 +96,7 @@ namespace ARCSystem
             msg.load_originatorIp(myIp);
 			int n = INC_pushReturnValue();
 			msg.load_pushNumber(n);
-            ObjID id = (ObjID)msg.extract_objid();
+            ObjID id = msg.extract_objid();
             if (id == null)
             {
                 System.Console.WriteLine(msg.extract_originatorIp());
@@ -108,7 +106,7 @@ namespace ARCSystem
             Console.WriteLine("objid not null:ARCSystem push");
 
 			ObjectInfoTable.Add(msg);
-            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
+            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)msg.extract_HpfValue();
             CodeMotionServerClass codemotion;
             string codemotionaddr = "tcp://localhost:"+ port + "/CodeMotionServerClass";
             codemotion = (CodeMotionServerClass) Activator.GetObject(typeof(CodeMotionServerClass),codemotionaddr);
@@ -120,7 +118,7 @@ namespace ARCSystem
             Monitor.Pulse(lockObject);
             Monitor.Exit(lockObject);
 
-            ARCSystemInterface_HPFValue.IARCSystem hpfval2 = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
+            ARCSystemInterface_HPFValue.IARCSystem hpfval2 = (ARCSystemInterface_HPFValue.IARCSystem)msg.extract_HpfValue();
             string ip = hpfval2.getIpAddr();
             machVsobj.add(ip, id);
 			return n;
@@ -128,9 +126,9 @@ namespace ARCSystem
 
         public int resend(Message msg)
         {
-            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)(object)hpfserver.GetHPFValue();
+            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)hpfserver.GetHPFValue();
             msg.load_HpfValue(hpfval);
-            ObjID id = (ObjID)msg.extract_objid();
+            ObjID id = msg.extract_objid();
             ObjectInfoTable.Add(msg);
 
             CodeMotionServerClass codemotion;
@@ -159,7 +157,7 @@ namespace ARCSystem
 			ObjID id = mesg.extract_objid();
 			int pushno = mesg.extract_pushNumber();
 
-			Message msg = (Message) ObjectInfoTable.returnMessage(id,pushno);
+			Message msg = ObjectInfoTable.returnMessage(id,pushno);
             if (msg == null)
             {
                 Console.WriteLine("error: message not found ; inside retract arcsystem");
@@ -188,7 +186,7 @@ namespace ARCSystem
 		{
             ObjID id = msg.extract_objid();
             ARCSystemInterface_HPFValue.IARCSystem hpfVal;
-            hpfVal = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
+            hpfVal = (ARCSystemInterface_HPFValue.IARCSystem)msg.extract_HpfValue();
             String ip = hpfVal.getIpAddr();
             machVsobj.add(ip, id);
 
@@ -353,7 +351,7 @@ namespace ARCSystem
                     
                     ObjID id = fm.ObjId;
                     Console.WriteLine("adding to resend list {0}", id.Id);
-                    ArrayList msgs = (ArrayList)ObjectInfoTable[id];
+                    ArrayList msgs = ObjectInfoTable[id];
                     if (msgs == null)
                         Console.WriteLine("empty messages for id = {0}", id.Id);
                     else
@@ -373,7 +371,7 @@ namespace ARCSystem
 
                     ObjID id = fm.ObjId;
                     Console.WriteLine("adding to autoexec list {0}", id.Id);
-                    ArrayList msgs = (ArrayList)ObjectInfoTable[id];
+                    ArrayList msgs = ObjectInfoTable[id];
                     if (msgs == null)
                         Console.WriteLine("empty messages for id = {0}", id.Id);
                     else
@@ -411,7 +409,7 @@ namespace ARCSystem
             while (listEnum.MoveNext())
             {
                 Message msg = (Message)listEnum.Current;
-                hpfval = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
+                hpfval = (ARCSystemInterface_HPFValue.IARCSystem)msg.extract_HpfValue();
                 if (ip == hpfval.getIpAddr())
                     retlist.Add(msg);
             }
@@ -457,7 +455,7 @@ namespace ARCSystem
                 Code code = codemotion.getCode(id);
 
                 ARCSystemInterface_HPFValue.IARCSystem hpfVal;
-                hpfVal = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
+                hpfVal = (ARCSystemInterface_HPFValue.IARCSystem)msg.extract_HpfValue();
                 String ip = hpfVal.getIpAddr();
 
                 // A node that has died meanwhile fails the send; the object stays recorded on it, so that
@@ -527,24 +525,21 @@ namespace ARCSystem
         public string WhichMachine(ObjID id,int pushno)
         {
             Message msg= ObjectInfoTable.returnMessage(id, pushno);
-            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)(object)msg.extract_HpfValue();
-            string ip = hpfval.getIpAddr();
-            return ip;
+            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)msg.extract_HpfValue();
+            return hpfval.getIpAddr();
         }
 
         public int WhichPort(ObjID id,string ip)
         { 
         String arcaddr  = "tcp://" + ip + ":" + port + "/ARCSystemClass";
         arcsys = (IPeer)Activator.GetObject(typeof(IPeer), arcaddr);
-        int target_port = arcsys.returnPortNo(id);
-        return target_port;
+        return arcsys.returnPortNo(id);
         }
 
 
         public int returnPortNo(ObjID id)
         {
-            int p = IDvsPort.returnPortNo(id);
-            return p;
+            return IDvsPort.returnPortNo(id);
         }
 
         public void storePortNo(ObjID id, int portno)
@@ -566,7 +561,7 @@ namespace ARCSystem
         {
             mesg.load_type(1);
             ObjID id = mesg.extract_objid();
-            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)(object)mesg.extract_HpfValue();
+            ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)mesg.extract_HpfValue();
             CodeMotionServerClass codemotion;
             string codemotionaddr = "tcp://localhost:" + port + "/CodeMotionServerClass";
             codemotion = (CodeMotionServerClass)Activator.GetObject(typeof(CodeMotionServerClass), codemotionaddr);
@@ -600,7 +595,7 @@ namespace ARCSystem
             ObjIdDefinition.ObjID id = resendmsg.ObjId;
 
                     Console.WriteLine("adding to resend list {0}", id.Id);
-                    msgs = (ArrayList)ObjectInfoTable[id];
+                    msgs = ObjectInfoTable[id];
                     if (msgs == null)
                         Console.WriteLine("empty messages for id = {0}", id.Id);
                     else
@@ -614,7 +609,7 @@ namespace ARCSystem
                             msgforresend = (MessageDefinition.Message) msgsEnum.Current;
                         }
                         msgforresend.load_HpfValue(resendmsg.hpfValue);
-                        ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)(object)resendmsg.hpfValue;
+                        ARCSystemInterface_HPFValue.IARCSystem hpfval = (ARCSystemInterface_HPFValue.IARCSystem)resendmsg.hpfValue;
                         ObjIdDefinition.ObjID id2 = msgforresend.extract_objid();
                         ObjectInfoTable.Add(msgforresend);
 
@@ -638,7 +633,7 @@ namespace ARCSystem
             ArrayList msgs;
 
             Console.WriteLine("adding to resend list {0}",objid.Id);
-            msgs = (ArrayList)ObjectInfoTable[objid];
+            msgs = ObjectInfoTable[objid];
             Message msgforresend =null;
             if (msgs == null)
                 Console.WriteLine("empty messages for id = {0}", objid.Id);

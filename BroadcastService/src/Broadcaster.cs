@@ -87,8 +87,7 @@ public class Broadcaster:MarshalByRefObject, IPeer
 	public Object sendMessage(BroadcastMessage mesg){
 		
 		Console.WriteLine("i am inside sendMessage: Broadcaster");
-                Object o = mesg.gotoProperplace();
-		return o;
+                return mesg.gotoProperplace();
 	}
 
         public override Object InitializeLifetimeService() {

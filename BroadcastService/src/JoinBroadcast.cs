@@ -30,16 +30,13 @@ public class JoinBroadcast:BroadcastClass
 	public Object HandleBroadcast(Object mesg){
 		
 		JoinMessage message = (JoinMessage)mesg;
-		JoinMessage reply=JoinPeer.Join(message);
-		return reply;
+		return JoinPeer.Join(message);
 	}
 
 	public override bool finished(Object reply){
 		
-		JoinMessage mes=(JoinMessage)reply;
                 Console.WriteLine("calling eachresult");
-              	bool ret=JoinPeer.eachresultjoin();
-                return ret;
+              	return JoinPeer.eachresultjoin();
 	
 	}
 

@@ -32,16 +32,14 @@ public class JoinRequestBroadcast: BroadcastClass
 	public  Object HandleBroadcast(Object mesg){
 		
 		JoinMessage message = (JoinMessage)mesg;
-		JoinMessage reply=JoinPeer.requestJoin(message);
-		return reply;
+		return JoinPeer.requestJoin(message);
 	}
 
 	public override bool finished(Object reply){
 		
 		JoinMessage mes=(JoinMessage)reply;
 		Console.WriteLine("about to call each result:inside joinrequestBroadcast");
-              	bool ret=JoinPeer.eachresultjoinrequest(mes);
-                return ret;
+              	return JoinPeer.eachresultjoinrequest(mes);
 	
 	}
 

@@ -189,7 +189,7 @@ namespace CodeMotion
               
 
 
-              FileMessage fm = (FileMessage)filemessages[z];
+              FileMessage fm = filemessages[z];
               if (fm == null)
                  continue;   // not packed: pack stopped at a file that does not exist
 
@@ -205,9 +205,7 @@ namespace CodeMotion
                  continue;
               }
 
-              bool fileExists = System.IO.File.Exists(target);
-
-              if(!fileExists)
+              if(!System.IO.File.Exists(target))
               {
                  System.IO.FileStream f1 = new System.IO.FileStream(target, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 
@@ -236,9 +234,7 @@ namespace CodeMotion
                 }
 
 
-                bool fileExists = System.IO.File.Exists(path);
-
-               if(!fileExists)
+               if(!System.IO.File.Exists(path))
                {
                 System.IO.File.Copy(filenames[z], path);
                }

@@ -56,8 +56,7 @@ namespace CodeMotionServer
 		public void setLockValue( ObjID id ,int lockvalue )
 		{
 		
-			Code tempcode=codeInfoTable.getCode(id);
-			tempcode.setLockValue( lockvalue );
+			codeInfoTable.getCode(id).setLockValue( lockvalue );
 		}
 		
 		//this is to allow server to live forever.

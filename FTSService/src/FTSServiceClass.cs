@@ -161,9 +161,7 @@ namespace FTSService
 		}
 		public int LiveTest()
 		{
-			string this_connect_tcp = localnodeinfo.MonitoringNodeIp;
-
-			string connect_tcp = "tcp://"+this_connect_tcp+":"+port+"/FTSServiceClass";
+			string connect_tcp = "tcp://"+localnodeinfo.MonitoringNodeIp+":"+port+"/FTSServiceClass";
 			try
 			{
 				IPeer obj = (IPeer)Activator.GetObject(typeof(IPeer), connect_tcp);

@@ -63,13 +63,11 @@ namespace FTSService
 		}
 		public int HowManytimesResend (ObjID id)
 		{
-			semantics temp = (semantics) registry[id];
-			return temp.Resend;
+			return ((semantics) registry[id]).Resend;
 		}
 		public void decrementTimesResend (ObjID id)
 		{
-			semantics temp = (semantics) registry[id];
-			temp.Resend -= 1;
+			((semantics) registry[id]).Resend -= 1;
 		}
 	}
 }

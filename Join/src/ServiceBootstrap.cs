@@ -38,15 +38,13 @@ namespace Join
 			numThreads = System.Convert.ToInt32(field);
 			reader.Close();
 
-			bool exists = Directory.Exists(configDir + "LocalObjects");
-			if (!exists)
+			if (!Directory.Exists(configDir + "LocalObjects"))
 				Directory.CreateDirectory(configDir + "LocalObjects");
 			
 			int i;
 			for(i = 0; i < numThreads; i++)
 			{
-				exists = Directory.Exists(configDir + "Lock" + i);
-				if (!exists)
+				if (!Directory.Exists(configDir + "Lock" + i))
 					Directory.CreateDirectory(configDir + "Lock" + i);
 			}
 

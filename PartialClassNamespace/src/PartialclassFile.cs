@@ -259,8 +259,7 @@ Console.WriteLine("not returning immediately: push pcontainer");
 
 			msg.load_object(o);
 			msg.load_objid(this.objid);
-			int pno= this.pushnumber;
-			msg.load_pushNumber(pno);
+			msg.load_pushNumber(this.pushnumber);
 			
 			handle.Retract(msg);
 			
@@ -336,9 +335,7 @@ Console.WriteLine("not returning immediately: push pcontainer");
 						tcpchannel
 						);
 			
-			string ip = handle1.WhichMachine(this.objid, pushno);
-			
-			return ip;
+			return handle1.WhichMachine(this.objid, pushno);
 		}
 		
 		public bool isRemote{
@@ -365,8 +362,7 @@ Console.WriteLine("not returning immediately: push pcontainer");
 			msg.load_object(getRealObj());
 			msg.load_objid(this.objid);
 			
-			int pno= this.pushnumber;
-			msg.load_pushNumber(pno);
+			msg.load_pushNumber(this.pushnumber);
 			msg.load_HpfValue(hpfv);
 			handle.Hop(msg);
 

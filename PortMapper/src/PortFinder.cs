@@ -12,8 +12,7 @@ namespace PortMapper
 
         public int getPortNumber()
         {
-            int nPortNumber = sendproperport();
-            return nPortNumber;
+            return sendproperport();
         }
 
         /// <summary>

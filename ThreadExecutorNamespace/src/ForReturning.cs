@@ -37,13 +37,12 @@ namespace ThreadExecutorNamespace{
 					// check out buffer
 					
 					Message msg;
-					bool temp = OutBuffer.isEmpty();
-					if(temp) {
+					if(OutBuffer.isEmpty()) {
 						Monitor.Enter(OutLock);
 						if(OutBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
 							Monitor.Wait(OutLock);
 						Monitor.Exit(OutLock);
-					} // temp
+					} // if
 
 					Console.WriteLine("about to read a message from buffer");
 					msg = OutBuffer.read();

@@ -33,15 +33,14 @@ using LinkListNameSpace;
 				TriggerHandler handler;
 				Message msg;
 				
-				bool temp = InBuffer.isEmpty();
-				if(temp) {
+				if(InBuffer.isEmpty()) {
 					Console.WriteLine("waiting for pulse");
 					waitingforpulse = true;
 					Monitor.Enter(InLock);
 					if(InBuffer.isEmpty())	// checked again under the lock, so that a pulse that came meanwhile is not missed
 						Monitor.Wait(InLock);
 					Monitor.Exit(InLock);
-				} // temp
+				} // if
 
 				Console.WriteLine("about to read a message from buffer");
 				msg = InBuffer.read();

@@ -54,8 +54,7 @@ namespace ThreadExecutorNamespace{
 			}
 
 			if(!Deactivate) {
-				object temp_obj = obj;
-				IRetract iretract = (IRetract) temp_obj;
+				IRetract iretract = (IRetract) obj;
 				// check if the object has a state retraction or nexthop
 				if(iretract.isRetractionSet()) {
 					iretract.resetRetraction();
@@ -94,8 +93,7 @@ namespace ThreadExecutorNamespace{
 		public void Retract()
 		{
 			if(thread == null || thread.IsAlive) {	// not started yet, or running
-				object temp_obj = obj;
-				IRetract iretract = (IRetract) temp_obj;
+				IRetract iretract = (IRetract) obj;
 				iretract.setRetraction();
 			} // if
 		}
