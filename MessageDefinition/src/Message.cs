@@ -22,48 +22,48 @@ namespace MessageDefinition
 		/// </summary>
 		private int typeOfmessage=-1;
 
-		//. method that accesses the originator ip of the object info type
+		// method that accesses the originator ip of the object info type
 		public string extract_originatorIp()
 		{
 			IObjectInfo objInfo=(IObjectInfo)arcobj;
 			return objInfo.OriginatorIP;
 		}
 
-		//.. method that loads the originator ip of the object info type
+		// method that loads the originator ip of the object info type
 		public void load_originatorIp(string ip)
 		{
 			IObjectInfo objInfo=(IObjectInfo)arcobj;
 			objInfo.OriginatorIP=ip;
 		}
 
-		//. method that accesses the hpf value of the object info type
+		// method that accesses the hpf value of the object info type
 		public object extract_HpfValue()
 		{
 			IObjectInfo objInfo=(IObjectInfo)arcobj;
 			return objInfo.HPFValue;
 		}
 
-		//.. method that loads the hpf value of the object info type
+		// method that loads the hpf value of the object info type
 		public void load_HpfValue(object hpf)
 		{
 			IObjectInfo objInfo=(IObjectInfo)arcobj;
 			objInfo.HPFValue=hpf;
 		}
 
-		//.. method that loads the arc object 
+		// method that loads the arc object 
 		public int load_object( object o )
 		{
 			arcobj = o;
 			return 1;
 		}
 
-		//. method that extracts the arc object
+		// method that extracts the arc object
 		public object extract_object( )
 		{
 			return arcobj;
 		}
 
-		//. method that loads the objid		
+		// method that loads the objid		
 		public int load_objid(ObjID id)
 		{
 			// The identifier is written into the wrapped object, so every holder of that object
@@ -73,7 +73,7 @@ namespace MessageDefinition
 			return 1;
 		}
 
-		//. method that extracts the objid
+		// method that extracts the objid
 		public ObjID extract_objid()
 		{
 			IObjectInfo objInfo=(IObjectInfo)arcobj;
@@ -84,30 +84,30 @@ namespace MessageDefinition
 			return objInfo.ObjId;
 		}
 
-		// 	. method that extracts the push number 
+		// method that extracts the push number 
 		public int extract_pushNumber()
 		{
-			IObjectInfo objink=(IObjectInfo)arcobj;
-			return objink.PushNo; 
+			IObjectInfo objInfo=(IObjectInfo)arcobj;
+			return objInfo.PushNo; 
 		}
 
-		//. method that extracts the message type 
+		// method that extracts the message type 
 		public int extract_type()
 		{
 			return typeOfmessage;
 		}
 
-		//. method that loads the type of  message 
+		// method that loads the type of  message 
 		public void load_type(int t)
 		{	
 			typeOfmessage=t;
 		}
 
-		//. method that loads the push number into the message		 	
+		// method that loads the push number into the message		 	
 		public void load_pushNumber(int n )
 		{
-			IObjectInfo objink=(IObjectInfo)arcobj;
-			objink.PushNo=n; 
+			IObjectInfo objInfo=(IObjectInfo)arcobj;
+			objInfo.PushNo=n; 
 		}
 
 		public void print()
