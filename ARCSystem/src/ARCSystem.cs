@@ -26,7 +26,7 @@ namespace ARCSystem
 {
 	public class ARCSystemClass : MarshalByRefObject,IARCObject,IAutoExecute,IFTSService,IPeer,IProxyObj,IThreadExecutor,ISerializer
 	{
-		private ARCSystemInterface_AutoExecutor.IARCSystem autoexector;
+		private ARCSystemInterface_AutoExecutor.IARCSystem autoexecutor;
 		private ARCSystemInterface_ObjectServer.IARCSystem objectserver = null;
 		private ARCSystemInterface_HPFServer.IARCSystem hpfserver = null;
 		private ARCSystemInterface_FTSService.IARCSystem ftsserver = null;
@@ -65,7 +65,7 @@ namespace ARCSystem
                 myIp = addr.ToString();
             }
 
-			autoexector = new AutoExecutor(port);
+			autoexecutor = new AutoExecutor(port);
 			executor = new ThreadExecutor(port);
 		}
 
@@ -577,12 +577,12 @@ namespace ARCSystem
             newmsg.load_object(mesg.extract_object());
             newmsg.load_HpfValue(mesg.extract_HpfValue());
             newmsg.load_objid(mesg.extract_objid());
-            string nexthopip = mesg.extract_originatorIp();
+            string originatorip = mesg.extract_originatorIp();
             newmsg.load_originatorIp(mesg.extract_originatorIp());
             newmsg.load_pushNumber(mesg.extract_pushNumber());
             newmsg.load_type(5);
-            string nexthopaddr = "tcp://" + nexthopip + ":" + port + "/ARCSystemClass";
-            arcsys = (IPeer)Activator.GetObject(typeof(IPeer), nexthopaddr);
+            string originatoraddr = "tcp://" + originatorip + ":" + port + "/ARCSystemClass";
+            arcsys = (IPeer)Activator.GetObject(typeof(IPeer), originatoraddr);
             arcsys.SendMessage(newmsg);
         }
 
@@ -647,7 +647,7 @@ namespace ARCSystem
                 {
                     msgforresend = (Message)msgsEnum.Current;
                 }
-                autoexector.Execute(msgforresend);
+                autoexecutor.Execute(msgforresend);
                 machVsobj.add(myIp, objid);
             }
         }
@@ -775,14 +775,14 @@ namespace ARCSystem
 		[MethodImpl(MethodImplOptions.Synchronized)]	// pushes and returns of several objects come at once
 		public void Add(Message msg)
 		{
-			ObjID macid = msg.extract_objid();
+			ObjID id = msg.extract_objid();
 			ArrayList messagelist = null;
             IEnumerator msgEnum = null;
             Message remmsg = null;
 			bool found = false;
-			if(objectinfotable.ContainsKey(macid))
+			if(objectinfotable.ContainsKey(id))
 			{
-				messagelist = (ArrayList)objectinfotable[macid];
+				messagelist = (ArrayList)objectinfotable[id];
                 msgEnum = messagelist.GetEnumerator();
 		
                while (msgEnum.MoveNext() && !found)
@@ -806,7 +806,7 @@ namespace ARCSystem
 			{
 				messagelist  = new ArrayList();
 				messagelist.Add(msg);
-				objectinfotable.Add(macid,messagelist);
+				objectinfotable.Add(id,messagelist);
 			}
 		}
 

@@ -83,8 +83,8 @@ namespace FTSService
 						
 						// send value
 						string _connect_tcp_hpf = "tcp://localhost:"+port+"/HPFServerClass";
-						FTSServiceInterface_HPFServer.IFTSService t = (FTSServiceInterface_HPFServer.IFTSService)Activator.GetObject(typeof( FTSServiceInterface_HPFServer.IFTSService), _connect_tcp_hpf);
-						object hpfValue = t.GetHPFValue();
+						FTSServiceInterface_HPFServer.IFTSService hpfserver = (FTSServiceInterface_HPFServer.IFTSService)Activator.GetObject(typeof( FTSServiceInterface_HPFServer.IFTSService), _connect_tcp_hpf);
+						object hpfValue = hpfserver.GetHPFValue();
 
 						ARCSysAndFTSService.ResendMessage resend_mssg = new ARCSysAndFTSService.ResendMessage();	
 						resend_mssg.hpfValue = hpfValue;

@@ -75,7 +75,7 @@ namespace FTSService
 			FailureMessage mesg = new FailureMessage ();
 			string connection;
 
-			string frontnodep="";
+			string failednodeip="";
 			while(true)
 			{
 			if (nodeset.Size > 1) 
@@ -89,7 +89,7 @@ namespace FTSService
 				if(stat !=1)
 				{
 					// update my own state in node set
-					frontnodep = localnodeinfo.MonitoringNodeIp;
+					failednodeip = localnodeinfo.MonitoringNodeIp;
 					nodeset.setLiveStatusOf (localnodeinfo.MonitoringnodeId,-1);
                                         nodeset.IncrementVersionOfElement(localnodeinfo.MonitoringnodeId);
 					//find whom to monitor node via fts
@@ -128,7 +128,7 @@ namespace FTSService
 					//tell arc
 					Console.WriteLine("about to send info to local arcsystem");
 					FaultToleranceHandler handle = new FaultToleranceHandler (port,this);
-					handle.Ip = frontnodep;
+					handle.Ip = failednodeip;
  					Thread newthread = new Thread(new ThreadStart(handle.ImplementFaultTolerance));
 					newthread.Start();
 					Console.WriteLine("statement after thread start:threadroutine FTSService");

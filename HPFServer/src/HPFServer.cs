@@ -38,10 +38,10 @@ namespace HPFServer
       //getting the nodeid of the current node from the FTSServiceclass
       localnodeinfo.Id=ftsserver.returnLocalnodeId();
       String hostname=Dns.GetHostName();
-      IPHostEntry localIP = Dns.GetHostByName(hostname);
+      IPHostEntry hostentry = Dns.GetHostByName(hostname);
       // When the host has several addresses, only the last one in the list is kept as this node's
       // address.
-      foreach(IPAddress IP in localIP.AddressList) {
+      foreach(IPAddress IP in hostentry.AddressList) {
 	myIp = IP.ToString();	
       }
       localnodeinfo.IpAddr=myIp;
@@ -240,12 +240,12 @@ namespace HPFServer
 
     public int Release(Object hpfvalue)
     {
-      HPFValue temphpfvalue=(HPFValue)hpfvalue;
+      HPFValue value=(HPFValue)hpfvalue;
       // A value granted by another node is released there.
-      if(temphpfvalue.getIpAddr()!=myIp)
-	return ((HPFServerClass)Activator.GetObject(typeof(HPFServerClass),"tcp://"+temphpfvalue.getIpAddr()+":"+port+"/HPFServerClass")).Release(hpfvalue);
+      if(value.getIpAddr()!=myIp)
+	return ((HPFServerClass)Activator.GetObject(typeof(HPFServerClass),"tcp://"+value.getIpAddr()+":"+port+"/HPFServerClass")).Release(hpfvalue);
       lock(lockGranter)
-	lockGranter.ReleaseLock(temphpfvalue.getLockValue());
+	lockGranter.ReleaseLock(value.getLockValue());
       return 1;//1 means I did release else no
     }
 
@@ -504,10 +504,10 @@ namespace HPFServer
 	{
 	  String hostname=Dns.GetHostName();
 
-	  IPHostEntry localIP = Dns.GetHostByName(hostname);
+	  IPHostEntry hostentry = Dns.GetHostByName(hostname);
 
 	  // Keeps the last address in the host list, as the server constructor does.
-	  foreach(IPAddress IP in localIP.AddressList)
+	  foreach(IPAddress IP in hostentry.AddressList)
 	    ipaddr = IP.ToString();
 	}
       public int Id

@@ -27,7 +27,7 @@ namespace Join
 		{
 			int port;
 			string configDir;
-			int numThreads;
+			int numLocks;
 
 			StreamReader reader = File.OpenText("configARC");					
 			string field = reader.ReadLine();
@@ -35,14 +35,14 @@ namespace Join
 			field = reader.ReadLine();
 			configDir = field;
 			field = reader.ReadLine();
-			numThreads = System.Convert.ToInt32(field);
+			numLocks = System.Convert.ToInt32(field);
 			reader.Close();
 
 			if (!Directory.Exists(configDir + "LocalObjects"))
 				Directory.CreateDirectory(configDir + "LocalObjects");
 			
 			int i;
-			for(i = 0; i < numThreads; i++)
+			for(i = 0; i < numLocks; i++)
 			{
 				if (!Directory.Exists(configDir + "Lock" + i))
 					Directory.CreateDirectory(configDir + "Lock" + i);
@@ -56,10 +56,10 @@ namespace Join
 			ChannelServices.RegisterChannel(channel);			
 			
 			//Marshal the shared object
-			ARCSystemClass portsystem = new ARCSystemClass(port);
+			ARCSystemClass arcSystem = new ARCSystemClass(port);
 
-			portsystem.BufferThreadStart();
-			RemotingServices.Marshal(portsystem, "ARCSystemClass");
+			arcSystem.BufferThreadStart();
+			RemotingServices.Marshal(arcSystem, "ARCSystemClass");
 			Console.Write("ARCSystem started");
 
 			PortFinder pfSystem = new PortFinder();
@@ -86,7 +86,7 @@ namespace Join
 			RemotingServices.Marshal(cmSystem, "CodeMotionServerClass");
 			Console.WriteLine("code motion server started");
 				
-			HPFServerClass hpfSystem = new HPFServerClass(port, numThreads);
+			HPFServerClass hpfSystem = new HPFServerClass(port, numLocks);
 			hpfSystem.start_thread();
 			RemotingServices.Marshal(hpfSystem, "HPFServerClass");
 			Console.WriteLine("HPFServer started");

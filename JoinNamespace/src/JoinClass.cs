@@ -34,10 +34,10 @@ namespace JoinNamespace
 				IpAddr = IpAddrArr[i];
 				localnodeIp = IpAddr.ToString();
 			}
-			string ss = "tcp://localhost:" + port + "/FTSServiceClass";
-			ftsserver = (IJoin)Activator.GetObject(typeof(IJoin), ss);
-			ss = "tcp://localhost:" + port + "/JoinClass";
-			joinserver = (IPeer)Activator.GetObject(typeof(IPeer), ss);	
+			string url = "tcp://localhost:" + port + "/FTSServiceClass";
+			ftsserver = (IJoin)Activator.GetObject(typeof(IJoin), url);
+			url = "tcp://localhost:" + port + "/JoinClass";
+			joinserver = (IPeer)Activator.GetObject(typeof(IPeer), url);	
 			
 		}
 		public bool eachresultjoin()

@@ -21,22 +21,22 @@ namespace LinkListNameSpace
         [MethodImpl(MethodImplOptions.Synchronized)] // remote calls write while a buffer thread reads
         public void write(Message msg) //Create new msg node at end in Linklist
         {
-            LinkListNode temp1, temp2;
+            LinkListNode node, curnode;
             if (isEmpty())
             {
-                temp1 = new LinkListNode(msg);
+                node = new LinkListNode(msg);
                 total++;
-                startnode = temp1;
+                startnode = node;
             }
             else
             {
-                temp2 = startnode;
-                while (temp2.next != null)
+                curnode = startnode;
+                while (curnode.next != null)
                 {
-                    temp2 = temp2.next;
+                    curnode = curnode.next;
                 }
-                temp1 = new LinkListNode(msg);
-                temp2.next = temp1;
+                node = new LinkListNode(msg);
+                curnode.next = node;
                 total++;
             }
         }

@@ -146,28 +146,28 @@ namespace NodeSetNameSpace
 		public ArrayList update_hashtable(Hashtable ht)
 		{
 			IDictionaryEnumerator en = ht.GetEnumerator();
-			ArrayList ar = new ArrayList();
+			ArrayList wentdown = new ArrayList();
 			while (  en.MoveNext() ) 
 			{
 				int key = (int) en.Key;
-				elementNode exist2 , elem = (elementNode) en.Value;
-				exist2 = (elementNode)Nodeset[key];
+				elementNode known , elem = (elementNode) en.Value;
+				known = (elementNode)Nodeset[key];
 				// Only a strictly newer version replaces the stored member; an equal or older
 				// version is ignored, so resending the same update changes nothing. A member not
 				// known here yet (its join has not reached this node) is taken as it is.
-				if( exist2 == null || exist2.Version < elem.Version ) 			//if version known to the node is less than that in the update request message
+				if( known == null || known.Version < elem.Version ) 			//if version known to the node is less than that in the update request message
 				{
-					if( exist2 == null )
-						Nodeset[key] = exist2 = new elementNode();
+					if( known == null )
+						Nodeset[key] = known = new elementNode();
 					// An address is reported only on the change from live (1) to any other status,
 					// so a member already down is not reported again.
-					if( exist2.LiveStatus == 1 && elem.LiveStatus != 1 )	//node went down: report its address
-						ar.Add(elem.IpAddr);
+					if( known.LiveStatus == 1 && elem.LiveStatus != 1 )	//node went down: report its address
+						wentdown.Add(elem.IpAddr);
 						
-					exist2.Copy(elem);
+					known.Copy(elem);
 				}
 			}
-			return ar;
+			return wentdown;
 		}
 		public Hashtable return_hashtable()
 		{

@@ -329,13 +329,13 @@ Console.WriteLine("not returning immediately: push pcontainer");
 		
 		public string connectIp(int pushno){
 			String tcpchannel  = "tcp://localhost:"+port+"/ARCSystemClass";
-			ARCObjectInterface_ARCSystem.IARCObject handle1 = 
+			ARCObjectInterface_ARCSystem.IARCObject handle = 
 				(ARCObjectInterface_ARCSystem.IARCObject)Activator.GetObject(
 						typeof(ARCObjectInterface_ARCSystem.IARCObject), 
 						tcpchannel
 						);
 			
-			return handle1.WhichMachine(this.objid, pushno);
+			return handle.WhichMachine(this.objid, pushno);
 		}
 		
 		public bool isRemote{

@@ -39,12 +39,12 @@ namespace SerializationNamespace
 
             //Activating the SerializerRemoteObject
             string URL = "tcp://localhost:" + port + "/ARCSystemClass";
-            ISerializer Serializer;
-            Serializer = (ISerializer)Activator.GetObject(typeof(ISerializer), URL);
+            ISerializer remoteSerializer;
+            remoteSerializer = (ISerializer)Activator.GetObject(typeof(ISerializer), URL);
             Message mess = new Message();
             mess.load_object(arcobject);
             mess.load_type(6);
-            Serializer.SendMessage(mess);
+            remoteSerializer.SendMessage(mess);
 
             return 1;
         }
