@@ -16,8 +16,7 @@ public class NodeFailureBroadcast : BroadcastClass
 
 	public override  BroadcastMessage createMessage(Object param){
 		
-                BroadcastMessage broadcastMessage=new BroadcastMessage();
-		 return broadcastMessage;
+                return new BroadcastMessage();
 		
 	}
 
